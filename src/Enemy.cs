@@ -5,6 +5,15 @@ using Microsoft.Xna.Framework;
 namespace FendaLin
 {
     /// <summary>
+    /// The way an enemy faces; its value is the sign of its horizontal movement.
+    /// </summary>
+    enum FaceDirection
+    {
+        Left = -1,
+        Right = 1,
+    }
+
+    /// <summary>
     /// Enemy covers every foe kind, picked by monType: 0-1 walkers (1 also jumps), 2-3 flyers (3
     /// also dashes), 4-5 fireballs, 7-8 turrets, 9 a mimic that looks like a pickup. Update sends
     /// each kind to its own physics method.

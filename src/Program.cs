@@ -8,6 +8,7 @@ namespace FendaLin
         {
             using (PlatformerGame game = new PlatformerGame())
             {
+                VirtualGamePad.Attach();
                 game.Run();
             }
         }

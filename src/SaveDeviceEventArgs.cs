@@ -3,6 +3,14 @@ using Microsoft.Xna.Framework;
 
 namespace FendaLin
 {
+    /// What to do when a save device is requested.
+    public enum SaveDeviceEventResponse
+    {
+        Nothing,
+        Prompt,
+        Force
+    }
+
     /// Event data for returning the requested save device.
     public sealed class SaveDeviceEventArgs : EventArgs
     {

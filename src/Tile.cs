@@ -26,6 +26,16 @@ namespace FendaLin
         /// past it to the left and right, but can not fall down through the top of it.
         /// </summary>
         Platform = 2,
+
+        /// <summary>
+        /// A slope tile rising to the left: solid ground that the player walks up and down.
+        /// </summary>
+        SlopeLeft = 3,
+
+        /// <summary>
+        /// A slope tile rising to the right.
+        /// </summary>
+        SlopeRight = 4,
     }
 
     /// <summary>
