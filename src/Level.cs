@@ -575,8 +575,8 @@ namespace FendaLin
             // A passable base returns an empty tile; only platform or solid bases load a base
             // texture.
             if (tc == TileCollision.Passable) return new Tile(null, TileCollision.Passable);
-            if (tc == TileCollision.Platform) baseName = "block_lighter0";
-            if (tc == TileCollision.Impassable) baseName = "block_solid0";
+            if (tc == TileCollision.Platform) baseName = "Block_lighter0";
+            if (tc == TileCollision.Impassable) baseName = "Block_solid0";
 
             return LoadTile(baseName, tc);
         }

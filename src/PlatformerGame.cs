@@ -373,9 +373,9 @@ namespace FendaLin
             doubleFont = Content.Load<SpriteFont>("Fonts/SydnieFont36");
 
 			winOverlay = Content.Load<Texture2D>("Overlays/you_win");
-            winOverlayNoinit = Content.Load<Texture2D>("overlays/you_win_noinit");
+            winOverlayNoinit = Content.Load<Texture2D>("Overlays/you_win_noinit");
             loseOverlay = Content.Load<Texture2D>("Overlays/you_lose");
-            loseOverlayNoinit = Content.Load<Texture2D>("overlays/you_lose_noinit");
+            loseOverlayNoinit = Content.Load<Texture2D>("Overlays/you_lose_noinit");
 			introOverlay = Content.Load<Texture2D>("Overlays/intro");
             introBackground = Content.Load<Texture2D>("Overlays/blackback");
             for (int i = 0; i <= 8; i += 1) {
@@ -410,7 +410,7 @@ namespace FendaLin
             arrowRightTexture = Content.Load<Texture2D>("Sprites/arrow_right_yellow");
             nukeIcon = Content.Load<Texture2D>("Sprites/nuke");
             clockIcon = Content.Load<Texture2D>("Sprites/clock1");
-            x2Icon = Content.Load<Texture2D>("Sprites/multiplier");
+            x2Icon = Content.Load<Texture2D>("Sprites/Multiplier");
             docIcon = Content.Load<Texture2D>("Sprites/menuicon");
             power1Icon = Content.Load<Texture2D>("Sprites/level_1_pickup");
             power2Icon = Content.Load<Texture2D>("Sprites/level_2_pickup");
@@ -444,6 +444,7 @@ namespace FendaLin
 		/// <param name="gameTime">Provides a snapshot of timing values.</param>
 		protected override void Update(GameTime gameTime)
 		{
+            engine.Update();
             // Debug path that skips all menus and loads map 2 straight away.
             if (bugTesting) {
                  if (levelIsLoaded)
