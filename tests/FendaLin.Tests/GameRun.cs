@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace FendaLin.Tests
+{
+    /// <summary>
+    /// Runs PlatformerGame as Program.Main makes it (virtual pad attached) inside its own Run loop,
+    /// and steps a test script once a frame from a drawable component. A script yields the number
+    /// of frames to wait; keys reach the game as SDL key events, pad buttons through the pad.
+    /// </summary>
+    class GameRun : DrawableGameComponent
+    {
+        public const int A = 0, B = 1, X = 2, Back = 4, Start = 6, DPadUp = 11, DPadDown = 12, DPadLeft = 13, DPadRight = 14;
+
+        public readonly PlatformerGame Game;
+        readonly IEnumerator<int> script;
+        int wait;
+
+        GameRun(PlatformerGame game, Func<GameRun, IEnumerable<int>> script) : base(game)
+        {
+            Game = game;
+            this.script = script(this).GetEnumerator();
+        }
+
+        /// Starts the game, runs the script to its end, then exits the game.
+        public static void Play(Func<GameRun, IEnumerable<int>> script, bool fullVersion = false)
+        {
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", SaveFolder);
+            Microsoft.Xna.Framework.GamerServices.Guide.SimulateTrialMode = !fullVersion;
+            try
+            {
+                using (var game = new PlatformerGame())
+                {
+                    VirtualGamePad.Attach();
+                    game.Components.Add(new GameRun(game, script));
+                    game.Run();
+                }
+            }
+            finally
+            {
+                Microsoft.Xna.Framework.GamerServices.Guide.SimulateTrialMode = true;
+            }
+        }
+
+        public static string SaveFolder { get { return Path.Combine(AppContext.BaseDirectory, "saves"); } }
+
+        public override void Draw(GameTime gameTime)
+        {
+            if (wait-- > 0) return;
+            if (script.MoveNext()) wait = script.Current;
+            else Game.Exit();
+        }
+
+        // ---- input ----
+        [DllImport("libSDL2-2.0.so.0")] static extern int SDL_PushEvent(byte[] ev);
+
+        static readonly Dictionary<Keys, int> KeyCodes = new Dictionary<Keys, int>
+        {
+            { Keys.Space, 32 }, { Keys.Enter, 13 }, { Keys.B, 'b' }, { Keys.C, 'c' }, { Keys.Q, 'q' }, { Keys.X, 'x' }, { Keys.Z, 'z' },
+            { Keys.Right, 0x4000004F }, { Keys.Left, 0x40000050 }, { Keys.Down, 0x40000051 }, { Keys.Up, 0x40000052 },
+        };
+
+        public void Key(Keys key, bool down)
+        {
+            var ev = new byte[56];
+            BitConverter.GetBytes(down ? 0x300 : 0x301).CopyTo(ev, 0);
+            ev[12] = (byte)(down ? 1 : 0);
+            BitConverter.GetBytes(KeyCodes[key]).CopyTo(ev, 20);
+            SDL_PushEvent(ev);
+        }
+
+        /// Holds a key for two frames, then lets it go for two.
+        public IEnumerable<int> Tap(Keys key)
+        {
+            Key(key, true);
+            yield return 2;
+            Key(key, false);
+            yield return 2;
+        }
+
+        public IEnumerable<int> Press(int button)
+        {
+            VirtualGamePad.SetButton(button, true);
+            yield return 2;
+            VirtualGamePad.SetButton(button, false);
+            yield return 2;
+        }
+
+        // ---- the game's own state, read and set the way its code does ----
+        public T Get<T>(string field) { return (T)Field(Game.GetType(), field).GetValue(Field(Game.GetType(), field).IsStatic ? null : Game); }
+        public void Set(string field, object value) { var f = Field(Game.GetType(), field); f.SetValue(f.IsStatic ? null : Game, value); }
+        public object Call(string method, params object[] args) { return Game.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(Game, args); }
+        internal Level Level { get { return Get<Level>("level"); } }
+        public float IntroState { get { return Get<float>("introstate"); } }
+        public int Menu { get { return Get<int>("menu"); } }
+
+        public static object Of(object target, string field) { return Field(target.GetType(), field).GetValue(target); }
+        static FieldInfo Field(Type type, string name)
+        {
+            return type.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
+        }
+
+        /// From the logos through the story slides to the main menu, as a player gets there.
+        public IEnumerable<int> ToMainMenu()
+        {
+            for (int i = 0; i < 600 && IntroState < 3.01f; i++) yield return 1;
+            foreach (var f in Tap(Keys.Space)) yield return f;
+            for (int i = 0; i < 60 && Get<int>("setupState") < 100; i++) yield return 1;
+            foreach (var f in Tap(Keys.Space)) yield return f;
+            for (int i = 0; i < 120 && Get<int>("setupState") < 100; i++) yield return 1;
+            yield return 30;
+        }
+    }
+}
