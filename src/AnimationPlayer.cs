@@ -108,7 +108,7 @@ namespace FendaLin
                 throw new NotSupportedException("No animation is currently playing.");
 
             // Process passing time.
-            time += (float)gameTime.ElapsedGameTime.TotalSeconds;
+            if (!isPaused) time += (float)gameTime.ElapsedGameTime.TotalSeconds;
             while (time > Animation.FrameTime)
             {
                 time -= Animation.FrameTime;

@@ -90,10 +90,10 @@ namespace FendaLin
             // Fades to 0.2 once Difficulty reaches threshold.
             if (level.Difficulty >= threshold) alpha = 0.2f;
 
-            // Threshold 6 is red, 11 is green, and anything else is blue. This replaces the Black
+            // Threshold 5 is red, 10 is green, and anything else is blue. This replaces the Black
             // set in the constructor on the first Draw.
-            if (threshold == 6) BarrierColor = Color.Red * alpha;
-            else if (threshold == 11) BarrierColor = Color.Green * alpha;
+            if (threshold == 5) BarrierColor = Color.Red * alpha;
+            else if (threshold == 10) BarrierColor = Color.Green * alpha;
             else BarrierColor = Color.Blue * alpha;
 
             spriteBatch.Draw(texture, Position, null, BarrierColor, 0, origin, 1.0f, SpriteEffects.None, 0);

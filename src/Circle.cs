@@ -22,11 +22,9 @@ namespace FendaLin
                 MathHelper.Clamp(Center.X, rectangle.Left, rectangle.Right),
                 MathHelper.Clamp(Center.Y, rectangle.Top, rectangle.Bottom));
                         
-            // Returns false when the centre lies inside or on the rectangle, because the distance
-            // is zero. Only a circle whose centre is outside counts. Touching exactly at the
-            // radius does not count.
-            return ((Center - closestPoint).LengthSquared() > 0) &&
-                        ((Center - closestPoint).LengthSquared() < (Radius*Radius));
+            // A centre inside the rectangle is at distance zero, so it counts. Touching exactly at
+            // the radius does not count.
+            return (Center - closestPoint).LengthSquared() < (Radius*Radius);
         }
     }
 }

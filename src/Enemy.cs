@@ -215,8 +215,7 @@ namespace FendaLin
 
             float moveSpeed = (328.0f + 9.0f * level.Difficulty);
 
-            // The constant MoveSpeed field is used here, so the local moveSpeed has no effect.
-            velocity.X = (int)direction * MoveSpeed;
+            velocity.X = (int)direction * moveSpeed;
             velocity.Y = MathHelper.Clamp(velocity.Y + GravityAcceleration * elapsed, -MaxFallSpeed, MaxFallSpeed);
 
             if (level.TurboMode) velocity *= 1.2f;

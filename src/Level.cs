@@ -1928,6 +1928,7 @@ namespace FendaLin
             // cover; powered, it costs one level with 1 s stun and 2 s cover.
             if (timeInvincible > TimeSpan.FromSeconds(0))
                 return;
+            if (bossDamage) hitsFromBoss++;
             Player.OnHit(powerLevel);
             Player.PlayKilledSound();
             if (powerLevel == 0)
