@@ -17,9 +17,10 @@ namespace FendaLin
         [DllImport(Sdl)] static extern IntPtr SDL_JoystickOpen(int deviceIndex);
         [DllImport(Sdl)] static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
 
-        /// Attaches the controller; SDL must be up, which it is once the Game is constructed.
+        /// Attaches the controller once; SDL must be up, which it is once the Game is constructed.
         public static void Attach()
         {
+            if (joystick != IntPtr.Zero) return;
             int index = SDL_JoystickAttachVirtual(GameControllerType, 6, 15, 1);
             if (index >= 0) joystick = SDL_JoystickOpen(index);
         }

@@ -2,14 +2,14 @@
 """Stand-in for the XACT tool, which cannot be had here: writes the three placeholder XACT files
 that PlatformerGame.LoadContent opens (doc_jan30_small.xgs, Sound Bank.xsb, Wave Bank.xwb) into
 src/Content/Sounds/XACT. Each of the ten cues the game asks for is a simple cue that plays its own
-short silent 16-bit PCM wave. The layout is the one MonoGame's AudioEngine, SoundBank and
+silent 16-bit PCM wave of twenty seconds. The layout is the one MonoGame's AudioEngine, SoundBank and
 WaveBank readers take. Its output is committed; run it again only to change the placeholders.
 """
 import os, struct
 
 CUES = ["FunkData", "Boss", "lvl1", "lvl2", "lvl3", "lvl4", "lvl5", "lvl6", "lvl7", "lvl8"]
 BANK = b"Wave Bank"
-RATE, SECONDS = 8000, 2
+RATE, SECONDS = 4000, 20
 OUT = os.path.join(os.path.dirname(os.path.abspath(__file__)), "..", "src", "Content", "Sounds", "XACT")
 
 def settings():

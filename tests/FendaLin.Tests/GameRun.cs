@@ -30,24 +30,50 @@ namespace FendaLin.Tests
             this.script = script(this).GetEnumerator();
         }
 
-        /// Starts the game, runs the script to its end, then exits the game.
+        /// Runs the calling test in a process of its own (MonoGame's audio does not come back in a
+        /// process once a game is disposed); there it starts the game, runs the script to its end
+        /// and exits the game.
         public static void Play(Func<GameRun, IEnumerable<int>> script, bool fullVersion = false)
         {
+            if (Environment.GetEnvironmentVariable("FENDALIN_TEST_CHILD") == null)
+            {
+                var test = new System.Diagnostics.StackFrame(1).GetMethod();
+                var start = new System.Diagnostics.ProcessStartInfo("dotnet", $"\"{typeof(GameRun).Assembly.Location}\" {test.DeclaringType.FullName} {test.Name}")
+                    { RedirectStandardOutput = true, RedirectStandardError = true };
+                start.Environment["FENDALIN_TEST_CHILD"] = "1";
+                using (var child = System.Diagnostics.Process.Start(start))
+                {
+                    var error = child.StandardError.ReadToEndAsync();
+                    string output = child.StandardOutput.ReadToEnd();
+                    child.WaitForExit();
+                    Assert.True(child.ExitCode == 0, output + error.Result);
+                }
+                return;
+            }
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", SaveFolder);
             Microsoft.Xna.Framework.GamerServices.Guide.SimulateTrialMode = !fullVersion;
+            using (var game = new PlatformerGame())
+            {
+                VirtualGamePad.Attach();
+                game.Components.Add(new GameRun(game, script));
+                game.Run();
+            }
+        }
+
+        /// The child process: runs one test method by its class and name.
+        static int Main(string[] args)
+        {
             try
             {
-                using (var game = new PlatformerGame())
-                {
-                    VirtualGamePad.Attach();
-                    game.Components.Add(new GameRun(game, script));
-                    game.Run();
-                }
+                var type = typeof(GameRun).Assembly.GetType(args[0]);
+                type.GetMethod(args[1]).Invoke(Activator.CreateInstance(type), null);
+                return 0;
             }
-            finally
+            catch (TargetInvocationException e)
             {
-                Microsoft.Xna.Framework.GamerServices.Guide.SimulateTrialMode = true;
+                Console.Error.WriteLine(e.InnerException);
+                return 1;
             }
         }
 
@@ -107,6 +133,13 @@ namespace FendaLin.Tests
         static FieldInfo Field(Type type, string name)
         {
             return type.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
+        }
+
+        /// Waits a frame at a time until the condition holds, and fails if it never does.
+        public IEnumerable<int> Until(Func<bool> condition, string what, int frames = 300)
+        {
+            for (int i = 0; i < frames && !condition(); i++) yield return 1;
+            Assert.True(condition(), what);
         }
 
         /// From the logos through the story slides to the main menu, as a player gets there.

@@ -11,14 +11,12 @@ namespace FendaLin.Tests
         [Fact]
         public void EveryMapLoadsAndPlays()
         {
-            var played = new List<string>();
-            GameRun.Play(run => PlayAll(run, played), fullVersion: true);
-            Assert.Equal(18, played.Count);
-            Assert.Equal(18, Directory.GetFiles("Content/Levels", "*.txt").Length);
+            GameRun.Play(run => PlayAll(run), fullVersion: true);
         }
 
-        static IEnumerable<int> PlayAll(GameRun run, List<string> played)
+        static IEnumerable<int> PlayAll(GameRun run)
         {
+            var played = new List<string>();
             foreach (var f in run.ToMainMenu()) yield return f;
             for (int map = 1; map <= 9; map++)
                 foreach (bool turbo in new[] { false, true })
@@ -33,6 +31,8 @@ namespace FendaLin.Tests
                     Assert.True(run.Level.Difficulty >= 1);
                     played.Add(map + (turbo ? "t" : ""));
                 }
+            Assert.Equal(18, played.Count);
+            Assert.Equal(18, Directory.GetFiles("Content/Levels", "*.txt").Length);
         }
     }
 }
