@@ -16,13 +16,18 @@ namespace FendaLin
         [DllImport(Sdl)] static extern int SDL_JoystickAttachVirtual(int type, int naxes, int nbuttons, int nhats);
         [DllImport(Sdl)] static extern IntPtr SDL_JoystickOpen(int deviceIndex);
         [DllImport(Sdl)] static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
+        [DllImport(Sdl)] static extern int SDL_JoystickSetVirtualAxis(IntPtr joystick, int axis, short value);
 
         /// Attaches the controller once; SDL must be up, which it is once the Game is constructed.
         public static void Attach()
         {
             if (joystick != IntPtr.Zero) return;
             int index = SDL_JoystickAttachVirtual(GameControllerType, 6, 15, 1);
-            if (index >= 0) joystick = SDL_JoystickOpen(index);
+            if (index < 0) return;
+            joystick = SDL_JoystickOpen(index);
+            // The triggers (axes 4 and 5) rest at the bottom of their range; at 0 they read half pressed.
+            SDL_JoystickSetVirtualAxis(joystick, 4, short.MinValue);
+            SDL_JoystickSetVirtualAxis(joystick, 5, short.MinValue);
         }
 
         public static void SetButton(int button, bool down)

@@ -142,6 +142,19 @@ namespace FendaLin.Tests
             Assert.True(condition(), what);
         }
 
+        /// From the main menu with the arrow on a Start entry: opens the level select, starts the
+        /// selected map, and skips its intro panel with the pad's A.
+        public IEnumerable<int> StartSelectedLevel()
+        {
+            foreach (var f in Tap(Keys.Z)) yield return f;
+            yield return 45;
+            foreach (var f in Tap(Keys.Z)) yield return f;
+            foreach (var f in Until(() => Get<bool>("levelIsLoaded"), "the map loads")) yield return f;
+            yield return 5;
+            foreach (var f in Press(A)) yield return f;
+            foreach (var f in Until(() => Level.IntroTextTime <= 0, "the intro panel is skipped")) yield return f;
+        }
+
         /// From the logos through the story slides to the main menu, as a player gets there.
         public IEnumerable<int> ToMainMenu()
         {

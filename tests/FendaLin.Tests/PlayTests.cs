@@ -1,0 +1,245 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace FendaLin.Tests
+{
+    public class PlayTests
+    {
+        static IEnumerable<int> Hold(GameRun run, Keys key, int frames)
+        {
+            run.Key(key, true);
+            yield return frames;
+            run.Key(key, false);
+            yield return 2;
+        }
+
+        static int Count(GameRun run, string list) { return ((System.Collections.ICollection)GameRun.Of(run.Level, list)).Count; }
+
+        /// Trial normal play on map 2: move, jump, shoot, shield, nuke; gems add time and raise the
+        /// difficulty; enemies spawn and die for score.
+        [Fact]
+        public void PlayANormalMap()
+        {
+            GameRun.Play(run => Script(run));
+
+            IEnumerable<int> Script(GameRun run)
+            {
+                foreach (var f in run.ToMainMenu()) yield return f;
+                foreach (var f in run.StartSelectedLevel()) yield return f;
+                var level = run.Level;
+                Assert.Equal(2, (int)GameRun.Of(level, "mapIndex"));
+                Assert.False(level.TurboMode);
+                Assert.Equal(1, level.Difficulty);
+                yield return 20;
+                float x = level.Player.Position.X;
+                foreach (var f in Hold(run, Keys.Right, 20)) yield return f;
+                Assert.True(level.Player.Position.X > x + 50, "Right moves the player");
+                foreach (var f in run.Until(() => level.Player.IsOnGround, "on the ground")) yield return f;
+                float y = level.Player.Position.Y, top = y;
+                run.Key(Keys.Space, true);
+                for (int i = 0; i < 20; i++) { top = Math.Min(top, level.Player.Position.Y); yield return 1; }
+                run.Key(Keys.Space, false);
+                Assert.True(top < y - 40, "Space jumps");
+                yield return 60;
+                foreach (var f in Hold(run, Keys.X, 10)) yield return f;
+                Assert.True(level.SinceLastShot < TimeSpan.FromSeconds(0.3), "X fires");
+                foreach (var f in run.Tap(Keys.C)) yield return f;
+                Assert.True(level.Player.IsBlasting, "C raises the shield");
+                // gems: each adds time; five raise the difficulty
+                while (level.GemsCollected < 5)
+                {
+                    var time = level.TimeRemaining;
+                    int collected = level.GemsCollected;
+                    // one gem at a time: gems dropped on the same spot are taken together
+                    var gem = level.Gems.OrderBy(g => level.Gems.Count(o => o.Position == g.Position)).First();
+                    level.Player.Position = gem.Position;
+                    yield return 2;
+                    Assert.True(level.GemsCollected > collected, "touching a gem collects it");
+                    Assert.True(level.TimeRemaining > time, "a gem adds time");
+                }
+                yield return 2;
+                Assert.Equal(5, level.GemsCollected);
+                Assert.Equal(2, level.Difficulty);
+                Assert.Equal(5, level.Gems.Count);
+                foreach (var f in run.Until(() => Count(run, "enemies") > 0, "enemies spawn")) yield return f;
+                int score = level.Score;
+                typeof(Level).GetField("has_kaboom", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(level, true);
+                foreach (var f in run.Tap(Keys.Z)) yield return f;
+                Assert.False(level.HasKaboom);
+                Assert.True(level.BoomTime > TimeSpan.Zero, "Z sets off the nuke");
+                Assert.True(level.Score > score, "enemies die for score");
+            }
+        }
+
+        /// Turbo: the trial's map 2 in turbo mode, whose clock runs faster and which wins at 100 gems, not 75.
+        [Fact]
+        public void PlayATurboMapToItsTarget()
+        {
+            GameRun.Play(run => Script(run));
+
+            IEnumerable<int> Script(GameRun run)
+            {
+                foreach (var f in run.ToMainMenu()) yield return f;
+                foreach (var f in run.Tap(Keys.Down)) yield return f;
+                foreach (var f in run.StartSelectedLevel()) yield return f;
+                var level = run.Level;
+                Assert.True(level.TurboMode);
+                float x = level.Player.Position.X;
+                foreach (var f in Hold(run, Keys.Left, 20)) yield return f;
+                Assert.True(level.Player.Position.X < x - 50, "Left moves the player");
+                Set(level, "gemsCollected", 75);
+                yield return 10;
+                Assert.False(run.Get<bool>("wonTheGame"));
+                Set(level, "gemsCollected", 100);
+                foreach (var f in run.Until(() => run.Get<bool>("wonTheGame"), "100 gems win in turbo")) yield return f;
+                Assert.True(PlatformerGame.savedBestTimes[9] > 0, "the best time is recorded for map 2 turbo");
+                Assert.True(PlatformerGame.savedBestDiffs[9] >= 1);
+                foreach (var f in run.Until(() => run.IntroState == 4, "back to the menu")) yield return f;
+            }
+        }
+
+        internal static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
+        }
+
+        /// Pause with Start, resume with Start, and quit a paused level with Q to the menu.
+        [Fact]
+        public void PauseResumeAndQuit()
+        {
+            GameRun.Play(run => Script(run));
+
+            IEnumerable<int> Script(GameRun run)
+            {
+                foreach (var f in run.ToMainMenu()) yield return f;
+                foreach (var f in run.StartSelectedLevel()) yield return f;
+                var level = run.Level;
+                foreach (var f in run.Press(GameRun.Start)) yield return f;
+                Assert.True(level.IsPaused);
+                var time = level.TimeRemaining;
+                yield return 30;
+                Assert.Equal(time, level.TimeRemaining);
+                foreach (var f in run.Press(GameRun.Start)) yield return f;
+                Assert.False(level.IsPaused);
+                yield return 10;
+                Assert.True(level.TimeRemaining < time);
+                foreach (var f in run.Press(GameRun.Start)) yield return f;
+                foreach (var f in run.Tap(Keys.Q)) yield return f;
+                Assert.True(run.Get<bool>("killedLevel"));
+                foreach (var f in run.Until(() => run.IntroState == 4 && run.Menu == 0, "back to the menu")) yield return f;
+            }
+        }
+
+        /// A map whose time runs out below the target is lost and returns to the menu; 75 gems win a
+        /// normal map and record its best time and difficulty.
+        [Fact]
+        public void LevelEndsInLossOrWin()
+        {
+            GameRun.Play(run => Script(run));
+
+            IEnumerable<int> Script(GameRun run)
+            {
+                foreach (var f in run.ToMainMenu()) yield return f;
+                foreach (var f in run.StartSelectedLevel()) yield return f;
+                run.Level.SetTimeRemaining(0.1);
+                foreach (var f in run.Until(() => run.Get<bool>("lostTheGame") || run.IntroState == 4, "time out loses")) yield return f;
+                foreach (var f in run.Until(() => run.IntroState == 4, "back to the menu")) yield return f;
+                Assert.False(run.Get<bool>("wonTheGame"));
+                Assert.Equal(0, PlatformerGame.savedBestTimes[1]);
+                yield return 30;
+                foreach (var f in run.StartSelectedLevel()) yield return f;
+                Set(run.Level, "gemsCollected", 74);
+                yield return 10;
+                Assert.False(run.Get<bool>("wonTheGame"));
+                Set(run.Level, "gemsCollected", 75);
+                foreach (var f in run.Until(() => run.Get<bool>("wonTheGame"), "75 gems win")) yield return f;
+                Assert.True(PlatformerGame.savedBestTimes[1] > 0);
+                Assert.True(PlatformerGame.savedBestDiffs[1] >= 1);
+                foreach (var f in run.Until(() => run.IntroState == 4, "back to the menu")) yield return f;
+            }
+        }
+
+        /// Full version: a score at least the map's third place asks for initials; Up, Z and Enter
+        /// file the name in the map's score table.
+        [Fact]
+        public void HighScoreInitials()
+        {
+            if (Directory.Exists(GameRun.SaveFolder)) Directory.Delete(GameRun.SaveFolder, true);
+            GameRun.Play(run => Script(run), fullVersion: true);
+
+            IEnumerable<int> Script(GameRun run)
+            {
+                foreach (var f in run.ToMainMenu()) yield return f;
+                foreach (var f in run.StartSelectedLevel()) yield return f;
+                Assert.Equal(1, (int)GameRun.Of(run.Level, "mapIndex"));
+                PlatformerGame.savedScores[0] = 900; PlatformerGame.savedScores[1] = 500; PlatformerGame.savedScores[2] = 0;
+                run.Level.SetTimeRemaining(0.1);
+                foreach (var f in run.Until(() => run.Get<bool>("lostTheGame"), "time out")) yield return f;
+                yield return 30;
+                foreach (var f in Hold(run, Keys.Up, 9)) yield return f;
+                Assert.Equal(1, run.Get<int>("letterSpot"));
+                foreach (var f in run.Tap(Keys.Z)) yield return f;
+                Assert.Equal('B', run.Get<char[]>("initials")[0]);
+                foreach (var f in run.Tap(Keys.Enter)) yield return f;
+                foreach (var f in run.Until(() => run.IntroState == 4, "back to the menu")) yield return f;
+                Assert.Equal(900, PlatformerGame.savedScores[0]);
+                Assert.Equal(500, PlatformerGame.savedScores[1]);
+                Assert.Equal("B--", PlatformerGame.savedNames[2]);
+                Assert.Equal(0, PlatformerGame.savedScores[10]);
+            }
+        }
+
+        /// Full version: the save is read at start and written back with one more game played; a
+        /// new record is saved at once.
+        [Fact]
+        public void SavesAreReadAndWritten()
+        {
+            string folder = Path.Combine(GameRun.SaveFolder, "FendaLin");
+            if (Directory.Exists(GameRun.SaveFolder)) Directory.Delete(GameRun.SaveFolder, true);
+            Directory.CreateDirectory(folder);
+            var data = new PlatformerGame.SaveGameData
+            {
+                score = new int[80], difficulty = new int[80], playerName = Enumerable.Repeat("---", 80).ToArray(),
+                bestTimes = new int[16], bestDiffs = new int[16], gamesPlayed = 5, bestBossLevelNormal = 3
+            };
+            data.bestDiffs[0] = 12; data.playerName[0] = "ABC"; data.score[0] = 4000;
+            using (var file = File.Create(Path.Combine(folder, "savegame_july08.txt")))
+                new XmlSerializer(typeof(PlatformerGame.SaveGameData)).Serialize(file, data);
+            GameRun.Play(run => Script(run), fullVersion: true);
+
+            IEnumerable<int> Script(GameRun run)
+            {
+                foreach (var f in run.ToMainMenu()) yield return f;
+                Assert.False(run.Get<bool>("noSaveMode"));
+                Assert.Equal(5, run.Get<int>("oldGamesPlayed"));
+                Assert.Equal("ABC", PlatformerGame.savedNames[0]);
+                Assert.Equal(3, run.Get<int>("bestBossLvlNormal"));
+                Assert.Equal(6, Read(folder).gamesPlayed);
+                // map 2 is unlocked by the loaded total of 12
+                foreach (var f in run.Tap(Keys.Z)) yield return f;
+                yield return 45;
+                foreach (var f in run.Tap(Keys.Right)) yield return f;
+                Assert.Equal(2, run.Get<int>("levelToLoad"));
+                foreach (var f in run.Tap(Keys.Z)) yield return f;
+                foreach (var f in run.Until(() => run.Get<bool>("levelIsLoaded"), "map 2 starts")) yield return f;
+                Set(run.Level, "gemsCollected", 75);
+                foreach (var f in run.Until(() => run.Get<bool>("wonTheGame"), "a win")) yield return f;
+                yield return 2;
+                Assert.True(Read(folder).bestTimes[1] > 0, "the new best time is saved");
+            }
+        }
+
+        static PlatformerGame.SaveGameData Read(string folder)
+        {
+            using (var file = File.OpenRead(Path.Combine(folder, "savegame_july08.txt")))
+                return (PlatformerGame.SaveGameData)new XmlSerializer(typeof(PlatformerGame.SaveGameData)).Deserialize(file);
+        }
+    }
+}
