@@ -7,7 +7,8 @@ namespace FendaLin.Tests
 {
     public class MapTests
     {
-        /// Every map file loads through Level as LoadNextLevel builds it and plays two seconds.
+        /// Every map file loads through Level as LoadNextLevel builds it, plays two seconds, and is lost
+        /// when its time runs out.
         [Fact]
         public void EveryMapLoadsAndPlays()
         {
@@ -29,6 +30,12 @@ namespace FendaLin.Tests
                     yield return 120;
                     Assert.Equal(map == 9, run.Level.BossLevel);
                     Assert.True(run.Level.Difficulty >= 1);
+                    run.Level.SetTimeRemaining(0.1);
+                    foreach (var f in run.Until(() => run.Get<bool>("lostTheGame"), "time runs out")) yield return f;
+                    yield return 20;
+                    foreach (var f in run.Tap(Microsoft.Xna.Framework.Input.Keys.Enter)) yield return f;
+                    foreach (var f in run.Tap(Microsoft.Xna.Framework.Input.Keys.Space)) yield return f;
+                    foreach (var f in run.Until(() => run.IntroState == 4, "back to the menu")) yield return f;
                     played.Add(map + (turbo ? "t" : ""));
                 }
             Assert.Equal(18, played.Count);
