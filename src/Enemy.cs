@@ -200,7 +200,6 @@ namespace FendaLin
 
         }
 
-        private float MoveSpeed = 128.0f;
         private FaceDirection direction = FaceDirection.Left;
 
         public void ApplyPhysics(GameTime gameTime, int monType)
