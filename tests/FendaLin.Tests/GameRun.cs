@@ -122,14 +122,19 @@ namespace FendaLin.Tests
         }
 
         // ---- the game's own state, read and set the way its code does ----
-        public T Get<T>(string field) { return (T)Field(Game.GetType(), field).GetValue(Field(Game.GetType(), field).IsStatic ? null : Game); }
-        public void Set(string field, object value) { var f = Field(Game.GetType(), field); f.SetValue(f.IsStatic ? null : Game, value); }
-        public object Call(string method, params object[] args) { return Game.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(Game, args); }
+        public T Get<T>(string field) { return (T)Of(Game, field); }
+        public void Set(string field, object value) { SetOf(Game, field, value); }
+        public object Call(string method, params object[] args) { return CallOf(Game, method, args); }
         internal Level Level { get { return Get<Level>("level"); } }
         public float IntroState { get { return Get<float>("introstate"); } }
         public int Menu { get { return Get<int>("menu"); } }
 
         public static object Of(object target, string field) { return Field(target.GetType(), field).GetValue(target); }
+        public static void SetOf(object target, string field, object value) { Field(target.GetType(), field).SetValue(target, value); }
+        public static object CallOf(object target, string method, params object[] args)
+        {
+            return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(target, args);
+        }
         static FieldInfo Field(Type type, string name)
         {
             return type.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);

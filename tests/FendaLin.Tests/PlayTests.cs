@@ -20,8 +20,6 @@ namespace FendaLin.Tests
             yield return 2;
         }
 
-        static int Count(GameRun run, string list) { return ((System.Collections.ICollection)GameRun.Of(run.Level, list)).Count; }
-
         /// Trial normal play on map 2: move, jump, shoot, shield, nuke; gems add time and raise the
         /// difficulty; enemies spawn and die for score.
         [Fact]
@@ -68,9 +66,11 @@ namespace FendaLin.Tests
                 Assert.Equal(5, level.GemsCollected);
                 Assert.Equal(2, level.Difficulty);
                 Assert.Equal(5, level.Gems.Count);
-                foreach (var f in run.Until(() => Count(run, "enemies") > 0, "enemies spawn")) yield return f;
+                // an enemy that has finished warping in and stands inside the nuke's 1000-unit reach
+                var enemies = (List<Enemy>)GameRun.Of(level, "enemies");
+                foreach (var f in run.Until(() => enemies.Any(e => e.IsAlive && !e.IsNew && Vector2.Distance(e.Position, level.Player.Position) < 900), "enemies spawn", 900)) yield return f;
                 int score = level.Score;
-                typeof(Level).GetField("has_kaboom", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(level, true);
+                GameRun.SetOf(level, "has_kaboom", true);
                 foreach (var f in run.Tap(Keys.Z)) yield return f;
                 Assert.False(level.HasKaboom);
                 Assert.True(level.BoomTime > TimeSpan.Zero, "Z sets off the nuke");
@@ -94,20 +94,15 @@ namespace FendaLin.Tests
                 float x = level.Player.Position.X;
                 foreach (var f in Hold(run, Keys.Left, 20)) yield return f;
                 Assert.True(level.Player.Position.X < x - 50, "Left moves the player");
-                Set(level, "gemsCollected", 75);
+                GameRun.SetOf(level, "gemsCollected", 75);
                 yield return 10;
                 Assert.False(run.Get<bool>("wonTheGame"));
-                Set(level, "gemsCollected", 100);
+                GameRun.SetOf(level, "gemsCollected", 100);
                 foreach (var f in run.Until(() => run.Get<bool>("wonTheGame"), "100 gems win in turbo")) yield return f;
                 Assert.True(PlatformerGame.savedBestTimes[9] > 0, "the best time is recorded for map 2 turbo");
                 Assert.True(PlatformerGame.savedBestDiffs[9] >= 1);
                 foreach (var f in run.Until(() => run.IntroState == 4, "back to the menu")) yield return f;
             }
-        }
-
-        internal static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
         }
 
         /// Pause with Start, resume with Start, and quit a paused level with Q to the menu.
@@ -155,10 +150,10 @@ namespace FendaLin.Tests
                 Assert.Equal(0, PlatformerGame.savedBestTimes[1]);
                 yield return 30;
                 foreach (var f in run.StartSelectedLevel()) yield return f;
-                Set(run.Level, "gemsCollected", 74);
+                GameRun.SetOf(run.Level, "gemsCollected", 74);
                 yield return 10;
                 Assert.False(run.Get<bool>("wonTheGame"));
-                Set(run.Level, "gemsCollected", 75);
+                GameRun.SetOf(run.Level, "gemsCollected", 75);
                 foreach (var f in run.Until(() => run.Get<bool>("wonTheGame"), "75 gems win")) yield return f;
                 Assert.True(PlatformerGame.savedBestTimes[1] > 0);
                 Assert.True(PlatformerGame.savedBestDiffs[1] >= 1);
@@ -229,7 +224,7 @@ namespace FendaLin.Tests
                 Assert.Equal(2, run.Get<int>("levelToLoad"));
                 foreach (var f in run.Tap(Keys.Z)) yield return f;
                 foreach (var f in run.Until(() => run.Get<bool>("levelIsLoaded"), "map 2 starts")) yield return f;
-                Set(run.Level, "gemsCollected", 75);
+                GameRun.SetOf(run.Level, "gemsCollected", 75);
                 foreach (var f in run.Until(() => run.Get<bool>("wonTheGame"), "a win")) yield return f;
                 yield return 2;
                 Assert.True(Read(folder).bestTimes[1] > 0, "the new best time is saved");

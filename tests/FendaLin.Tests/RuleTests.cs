@@ -19,11 +19,6 @@ namespace FendaLin.Tests
             Assert.False(new Circle(new Vector2(55, 40), 10).Intersects(box));
         }
 
-        static object Call(object target, string method, params object[] args)
-        {
-            return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(target, args);
-        }
-
         /// Score-table slots, unlock totals, walker speed, boss hits, barrier colours and a paused
         /// animation, through the game's own classes in a running game.
         [Fact]
@@ -56,13 +51,13 @@ namespace FendaLin.Tests
                 yield return 10;
                 foreach (int difficulty in new[] { 1, 4 })
                 {
-                    PlayTests.Set(level, "difficulty", difficulty);
+                    GameRun.SetOf(level, "difficulty", difficulty);
                     var walker = new Enemy(level, new Vector2(30 * 64 + 32, 15 * 47 + 4), "MonsterA", 0, 1, 1);
-                    PlayTests.Set(walker, "waitTime", 0f);
+                    GameRun.SetOf(walker, "waitTime", 0f);
                     walker.ApplyPhysics(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.001)), 0);
                     Assert.Equal(328f + 9f * difficulty, Math.Abs(walker.Velocity.X), 1);
                 }
-                PlayTests.Set(level, "difficulty", 1);
+                GameRun.SetOf(level, "difficulty", 1);
                 // barriers of threshold 5 draw red and 10 green
                 yield return 5;
                 foreach (Barrier barrier in (List<Barrier>)GameRun.Of(level, "barriers"))
@@ -71,10 +66,10 @@ namespace FendaLin.Tests
                 // each boss hit that lands counts once; a hit during invincibility does not
                 run.Call("LoadNextLevel", 9, false, true, PlayerIndex.One);
                 level = run.Level;
-                Call(level, "OnPlayerKilled", true);
-                Call(level, "OnPlayerKilled", true);
+                GameRun.CallOf(level, "OnPlayerKilled", true);
+                GameRun.CallOf(level, "OnPlayerKilled", true);
                 Assert.Equal(1, (int)GameRun.Of(level, "hitsFromBoss"));
-                Call(level, "OnPlayerKilled", false);
+                GameRun.CallOf(level, "OnPlayerKilled", false);
                 Assert.Equal(1, (int)GameRun.Of(level, "hitsFromBoss"));
 
                 // the scaled Draw holds its frame while paused

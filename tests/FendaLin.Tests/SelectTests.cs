@@ -116,8 +116,8 @@ namespace FendaLin.Tests
                     }
                     else
                     {
-                        PlayTests.Set(run.Level, "difficulty", 7);
-                        PlayTests.Set(run.Level, "bossPanelTime", 0.1f);
+                        GameRun.SetOf(run.Level, "difficulty", 7);
+                        GameRun.SetOf(run.Level, "bossPanelTime", 0.1f);
                         run.Level.SetTimeRemaining(5);
                         foreach (var f in run.Until(() => run.Get<bool>("wonTheGame"), "a win")) yield return f;
                         yield return 5;
@@ -137,17 +137,23 @@ namespace FendaLin.Tests
             if (Directory.Exists(GameRun.SaveFolder)) Directory.Delete(GameRun.SaveFolder, true);
             GameRun.Play(run => Script(run), fullVersion: true);
 
+            // From the main menu: Options, then Music, then back with B.
+            IEnumerable<int> ToggleMusic(GameRun run)
+            {
+                for (int i = 0; i < 3; i++) foreach (var f in run.Tap(Keys.Down)) yield return f;
+                foreach (var f in run.Tap(Keys.Z)) yield return f;
+                foreach (var f in run.Tap(Keys.Down)) yield return f;
+                foreach (var f in run.Tap(Keys.Z)) yield return f;
+                foreach (var f in run.Tap(Keys.B)) yield return f;
+            }
+
             IEnumerable<int> Script(GameRun run)
             {
                 foreach (var f in run.ToMainMenu()) yield return f;
                 PlatformerGame.savedBestDiffs[0] = 120;
                 // music off in the options, then map 1: its cue is not played
-                for (int i = 0; i < 3; i++) foreach (var f in run.Tap(Keys.Down)) yield return f;
-                foreach (var f in run.Tap(Keys.Z)) yield return f;
-                foreach (var f in run.Tap(Keys.Down)) yield return f;
-                foreach (var f in run.Tap(Keys.Z)) yield return f;
+                foreach (var f in ToggleMusic(run)) yield return f;
                 Assert.True(run.Get<bool>("noMusic"));
-                foreach (var f in run.Tap(Keys.B)) yield return f;
                 foreach (var f in run.StartSelectedLevel()) yield return f;
                 Assert.True(run.Get<Cue>("cuelvl1").IsPrepared, "no music while music is off");
                 foreach (var f in run.Press(GameRun.Start)) yield return f;
@@ -155,12 +161,8 @@ namespace FendaLin.Tests
                 foreach (var f in run.Until(() => run.IntroState == 4, "back to the menu")) yield return f;
                 yield return 30;
                 // music on, then map 6: its cue plays and map 1's does not
-                for (int i = 0; i < 3; i++) foreach (var f in run.Tap(Keys.Down)) yield return f;
-                foreach (var f in run.Tap(Keys.Z)) yield return f;
-                foreach (var f in run.Tap(Keys.Down)) yield return f;
-                foreach (var f in run.Tap(Keys.Z)) yield return f;
+                foreach (var f in ToggleMusic(run)) yield return f;
                 Assert.False(run.Get<bool>("noMusic"));
-                foreach (var f in run.Tap(Keys.B)) yield return f;
                 foreach (var f in run.Tap(Keys.Z)) yield return f;
                 yield return 45;
                 foreach (var f in run.Tap(Keys.Down)) yield return f;
