@@ -12,10 +12,12 @@ namespace FendaLin.Tests
 {
     public class PlayTests
     {
-        static IEnumerable<int> Hold(GameRun run, Keys key, int frames)
+        /// Holds a key until the game shows what it does, then lets it go for two frames; fails if
+        /// it never shows.
+        static IEnumerable<int> Hold(GameRun run, Keys key, Func<bool> done, string what)
         {
             run.Key(key, true);
-            yield return frames;
+            foreach (var f in run.Until(done, what)) yield return f;
             run.Key(key, false);
             yield return 2;
         }
@@ -37,17 +39,15 @@ namespace FendaLin.Tests
                 Assert.Equal(1, level.Difficulty);
                 yield return 20;
                 float x = level.Player.Position.X;
-                foreach (var f in Hold(run, Keys.Right, 20)) yield return f;
-                Assert.True(level.Player.Position.X > x + 50, "Right moves the player");
+                foreach (var f in Hold(run, Keys.Right, () => level.Player.Position.X > x + 50, "Right moves the player")) yield return f;
                 foreach (var f in run.Until(() => level.Player.IsOnGround, "on the ground")) yield return f;
-                float y = level.Player.Position.Y, top = y;
-                run.Key(Keys.Space, true);
-                for (int i = 0; i < 20; i++) { top = Math.Min(top, level.Player.Position.Y); yield return 1; }
-                run.Key(Keys.Space, false);
-                Assert.True(top < y - 40, "Space jumps");
-                yield return 60;
-                foreach (var f in Hold(run, Keys.X, 10)) yield return f;
-                Assert.True(level.SinceLastShot < TimeSpan.FromSeconds(0.3), "X fires");
+                float y = level.Player.Position.Y;
+                foreach (var f in Hold(run, Keys.Space, () => level.Player.Position.Y < y - 40, "Space jumps")) yield return f;
+                // only a shot sets the time since the last one back
+                var sinceShot = level.SinceLastShot;
+                foreach (var f in Hold(run, Keys.X, () => level.SinceLastShot < sinceShot, "X fires")) yield return f;
+                // a stunned player takes no input: an enemy may have walked into this one
+                foreach (var f in run.Until(() => level.TimeStunned <= TimeSpan.Zero, "the stun wears off")) yield return f;
                 foreach (var f in run.Tap(Keys.C)) yield return f;
                 Assert.True(level.Player.IsBlasting, "C raises the shield");
                 // gems: each adds time; five raise the difficulty
@@ -71,9 +71,12 @@ namespace FendaLin.Tests
                 foreach (var f in run.Until(() => enemies.Any(e => e.IsAlive && !e.IsNew && Vector2.Distance(e.Position, level.Player.Position) < 900), "enemies spawn", 900)) yield return f;
                 int score = level.Score;
                 GameRun.SetOf(level, "has_kaboom", true);
-                foreach (var f in run.Tap(Keys.Z)) yield return f;
+                run.Key(Keys.Z, true);
+                yield return 2;
+                run.Key(Keys.Z, false);
+                // the blast lasts half a second of game time: it is read as soon as Z is up
+                foreach (var f in run.Until(() => level.BoomTime > TimeSpan.Zero, "Z sets off the nuke", 10)) yield return f;
                 Assert.False(level.HasKaboom);
-                Assert.True(level.BoomTime > TimeSpan.Zero, "Z sets off the nuke");
                 Assert.True(level.Score > score, "enemies die for score");
             }
         }
@@ -92,8 +95,7 @@ namespace FendaLin.Tests
                 var level = run.Level;
                 Assert.True(level.TurboMode);
                 float x = level.Player.Position.X;
-                foreach (var f in Hold(run, Keys.Left, 20)) yield return f;
-                Assert.True(level.Player.Position.X < x - 50, "Left moves the player");
+                foreach (var f in Hold(run, Keys.Left, () => level.Player.Position.X < x - 50, "Left moves the player")) yield return f;
                 GameRun.SetOf(level, "gemsCollected", 75);
                 yield return 10;
                 Assert.False(run.Get<bool>("wonTheGame"));
@@ -178,15 +180,16 @@ namespace FendaLin.Tests
                 run.Level.SetTimeRemaining(0.1);
                 foreach (var f in run.Until(() => run.Get<bool>("lostTheGame"), "time out")) yield return f;
                 yield return 30;
-                foreach (var f in Hold(run, Keys.Up, 9)) yield return f;
-                Assert.Equal(1, run.Get<int>("letterSpot"));
+                // Up moves the cursor off A; Z sets the letter the cursor shows
+                foreach (var f in Hold(run, Keys.Up, () => run.Get<int>("letterSpot") != 0, "Up moves the letter")) yield return f;
+                char letter = run.Get<char[]>("alphabet")[run.Get<int>("letterSpot")];
                 foreach (var f in run.Tap(Keys.Z)) yield return f;
-                Assert.Equal('B', run.Get<char[]>("initials")[0]);
+                Assert.Equal(letter, run.Get<char[]>("initials")[0]);
                 foreach (var f in run.Tap(Keys.Enter)) yield return f;
                 foreach (var f in run.Until(() => run.IntroState == 4, "back to the menu")) yield return f;
                 Assert.Equal(900, PlatformerGame.savedScores[0]);
                 Assert.Equal(500, PlatformerGame.savedScores[1]);
-                Assert.Equal("B--", PlatformerGame.savedNames[2]);
+                Assert.Equal(letter + "--", PlatformerGame.savedNames[2]);
                 Assert.Equal(0, PlatformerGame.savedScores[10]);
             }
         }
