@@ -1534,8 +1534,9 @@ namespace FendaLin
                     {
 
                         // monster_count mirrors spawned living enemies. Respawning compares it
-                        // with monster_max, so every removal here must decrement it.
-                        monster_count--;
+                        // with monster_max, so every removal of a spawned enemy decrements it;
+                        // turret and boss fireballs (type 4) were never counted.
+                        if (enemy.MonType != 4) monster_count--;
                         enemies.RemoveAt(i--);
                     }
                 }

@@ -72,8 +72,8 @@ namespace FendaLin
         {
             get
             {
-                // Zone widens by a sixth of the player's horizontal speed, split evenly on both
-                // sides; a negative speed narrows it.
+                // Zone widens by a sixth of the player's horizontal speed in either direction,
+                // split evenly on both sides.
                 return new Rectangle(
                     (int)Position.X - ((int)zoneInflation / 2) - 30,
                     (int)Position.Y - 0 - 52,
@@ -155,7 +155,7 @@ namespace FendaLin
                 else offset = new Vector2(50, 75);
             }
             
-            zoneInflation = level.Player.Velocity.X / 6;
+            zoneInflation = Math.Abs(level.Player.Velocity.X) / 6;
             // Inflation uses the velocity before the offset is applied; the two are independent.
             position += offset;
 

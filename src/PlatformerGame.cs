@@ -1372,7 +1372,7 @@ namespace FendaLin
 			if (Down && !wasDownButtonPressed) { arrow.MoveDown(); if (!isMuted && menu < 3) menuMoveSound.Play();}
 			if (Up && !wasUpButtonPressed) { arrow.MoveUp(); if (!isMuted && menu < 3) menuMoveSound.Play();}
 			if ((wasBButtonPressed && !Back || Confirm && !wasStartButtonPressed) && menu != 0) { menu = 0; arrow.Reset(); if (!isMuted) menuConfirmSound.Play(); }
-			if (Continue && !wasAButtonPressed || Confirm && !wasStartButtonPressed) {
+			else if (Continue && !wasAButtonPressed || Confirm && !wasStartButtonPressed) {
                 if (!isMuted) menuConfirmSound.Play();
                 // After a boss run, the first confirm only clears doneWithBoss, which restores the
                 // menu text.

@@ -372,8 +372,8 @@ using Microsoft.Xna.Framework.Input;
             if (level.IntroTextTime > 0 || level.IsPaused) elapsed = 0;
             else GetInput(elapsed);
 
-            // Apply physics
-            ApplyPhysics(gameTime);
+            // Apply physics; a paused level holds the player where he is.
+            if (!level.IsPaused) ApplyPhysics(gameTime);
 
             // Animation priority: power-up, nuke (not on boss stages), stunned, melee, shooting,
             // then run or idle. In the air none of these apply, so the jump animation chosen in
@@ -476,7 +476,7 @@ using Microsoft.Xna.Framework.Input;
 
             // Ignore small movements to prevent running in place.
             if (gamePadState.IsButtonDown(Buttons.DPadLeft) || keyboardState.IsKeyDown(Keys.Left) ||
-                gamePadState.ThumbSticks.Left.X < -thumbSensitive || gamePadState.ThumbSticks.Right.X < -thumbSensitive)
+                keyboardState.IsKeyDown(Keys.A) || gamePadState.ThumbSticks.Left.X < -thumbSensitive || gamePadState.ThumbSticks.Right.X < -thumbSensitive)
             {
                 // Left is tested first, so holding both directions moves left.
                 movement = -1.0f;

@@ -91,7 +91,7 @@ namespace FendaLin.Tests
 
         static readonly Dictionary<Keys, int> KeyCodes = new Dictionary<Keys, int>
         {
-            { Keys.Space, 32 }, { Keys.Enter, 13 }, { Keys.B, 'b' }, { Keys.C, 'c' }, { Keys.Q, 'q' }, { Keys.X, 'x' }, { Keys.Z, 'z' },
+            { Keys.Space, 32 }, { Keys.Enter, 13 }, { Keys.A, 'a' }, { Keys.B, 'b' }, { Keys.C, 'c' }, { Keys.Q, 'q' }, { Keys.X, 'x' }, { Keys.Z, 'z' },
             { Keys.Right, 0x4000004F }, { Keys.Left, 0x40000050 }, { Keys.Down, 0x40000051 }, { Keys.Up, 0x40000052 },
         };
 

@@ -104,8 +104,9 @@ namespace FendaLin.Tests
                 foreach (var f in run.Tap(Keys.Down)) yield return f;
                 foreach (var f in run.Tap(Keys.Z)) yield return f;
                 Assert.Equal(4, run.Menu);
+                // Enter leaves a submenu for the main menu, and only that
                 foreach (var f in run.Tap(Keys.Enter)) yield return f;
-                Assert.Equal(0, run.Menu);
+                Assert.Equal(0, run.Menu); Assert.Equal(4f, run.IntroState);
                 for (int i = 0; i < 3; i++) foreach (var f in run.Tap(Keys.Down)) yield return f;
                 foreach (var f in run.Tap(Keys.Z)) yield return f;
                 for (int i = 0; i < 3; i++) foreach (var f in run.Tap(Keys.Down)) yield return f;

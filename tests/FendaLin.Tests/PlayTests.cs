@@ -40,6 +40,8 @@ namespace FendaLin.Tests
                 yield return 20;
                 float x = level.Player.Position.X;
                 foreach (var f in Hold(run, Keys.Right, () => level.Player.Position.X > x + 50, "Right moves the player")) yield return f;
+                x = level.Player.Position.X;
+                foreach (var f in Hold(run, Keys.A, () => level.Player.Position.X < x - 50, "A moves the player left")) yield return f;
                 foreach (var f in run.Until(() => level.Player.IsOnGround, "on the ground")) yield return f;
                 float y = level.Player.Position.Y;
                 foreach (var f in Hold(run, Keys.Space, () => level.Player.Position.Y < y - 40, "Space jumps")) yield return f;

@@ -19,8 +19,9 @@ namespace FendaLin.Tests
             Assert.False(new Circle(new Vector2(55, 40), 10).Intersects(box));
         }
 
-        /// Score-table slots, unlock totals, walker speed, boss hits, barrier colours and a paused
-        /// animation, through the game's own classes in a running game.
+        /// Score-table slots, unlock totals, walker speed, the strike's reach, a paused player, barrier
+        /// colours, boss hits, fireballs and the enemy count, and a paused animation, through the
+        /// game's own classes in a running game.
         [Fact]
         public void GameRules()
         {
@@ -58,6 +59,24 @@ namespace FendaLin.Tests
                     Assert.Equal(328f + 9f * difficulty, Math.Abs(walker.Velocity.X), 1);
                 }
                 GameRun.SetOf(level, "difficulty", 1);
+                // a strike reaches as far running left as running right
+                var melee = (MeleeObject)GameRun.Of(level, "meleeObject");
+                var widths = new List<int>();
+                foreach (float speed in new[] { 600f, -600f })
+                {
+                    level.Player.Velocity = new Vector2(speed, 0);
+                    melee.Update(new GameTime());
+                    widths.Add(melee.KillZone.Width);
+                }
+                Assert.Equal(widths[0], widths[1]);
+                // a paused level holds the player, in mid-air too
+                level.Player.Position -= new Vector2(0, 200);
+                level.Player.Velocity = new Vector2(300, -300);
+                var at = level.Player.Position;
+                level.PauseGame();
+                level.Player.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.1)));
+                Assert.Equal(at, level.Player.Position);
+                level.ResumeGame();
                 // barriers of threshold 5 draw red and 10 green
                 yield return 5;
                 foreach (Barrier barrier in (List<Barrier>)GameRun.Of(level, "barriers"))
@@ -71,6 +90,12 @@ namespace FendaLin.Tests
                 Assert.Equal(1, (int)GameRun.Of(level, "hitsFromBoss"));
                 GameRun.CallOf(level, "OnPlayerKilled", false);
                 Assert.Equal(1, (int)GameRun.Of(level, "hitsFromBoss"));
+                // a fireball was never counted among the enemies, so burning out leaves the count
+                var enemies = (List<Enemy>)GameRun.Of(level, "enemies");
+                enemies.Add(new Enemy(level, level.Player.Position - new Vector2(0, 600), "MonsterA", 4, Vector2.Zero, 0.1f));
+                GameRun.CallOf(level, "UpdateEnemies", new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.2)));
+                Assert.Empty(enemies);
+                Assert.Equal(0, (int)GameRun.Of(level, "monster_count"));
 
                 // the scaled Draw holds its frame while paused
                 var sheet = run.Game.Content.Load<Texture2D>("Sprites/Player/Doc_run_green");
