@@ -264,9 +264,10 @@ namespace FendaLin
                 {
                     lookingForNext = false;
                     waitTime = pauseTime[currentWayPoint];
-                    // Snapping to the exact point stops rounding drift from building up across the
-                    // loop.
+                    // Snapping to the exact point, and stopping there, stops rounding drift from
+                    // building up across the loop.
                     position = waypoints[currentWayPoint];
+                    velocity = Vector2.Zero;
                     pathToNext = waypoints[(currentWayPoint + 1) % waypointCount] - waypoints[currentWayPoint];
                     pathLength = Vector2.Distance(pathToNext, new Vector2(0, 0));
                     currentWayPoint = (currentWayPoint + 1) % waypointCount;
@@ -333,6 +334,7 @@ namespace FendaLin
                     lookingForNext = false;
                     waitTime = pauseTime[currentWayPoint];
                     position = waypoints[currentWayPoint];
+                    velocity = Vector2.Zero;
                     pathToNext = waypoints[(currentWayPoint + 1) % waypointCount] - waypoints[currentWayPoint];
                     pathLength = Vector2.Distance(pathToNext, new Vector2(0, 0));
                     currentWayPoint = (currentWayPoint + 1) % waypointCount;
@@ -393,6 +395,7 @@ namespace FendaLin
                     lookingForNext = false;
                     waitTime = pauseTime[currentWayPoint];
                     position = waypoints[currentWayPoint];
+                    velocity = Vector2.Zero;
                     pathToNext = waypoints[(currentWayPoint + 1) % waypointCount] - waypoints[currentWayPoint];
                     pathLength = Vector2.Distance(pathToNext, new Vector2(0, 0));
                     currentWayPoint = (currentWayPoint + 1) % waypointCount;
@@ -445,6 +448,7 @@ namespace FendaLin
                     lookingForNext = false;
                     waitTime = pauseTime[currentWayPoint];
                     position = waypoints[currentWayPoint];
+                    velocity = Vector2.Zero;
                     pathToNext = waypoints[(currentWayPoint + 1) % waypointCount] - waypoints[currentWayPoint];
                     pathLength = Vector2.Distance(pathToNext, new Vector2(0, 0));
                     currentWayPoint = (currentWayPoint + 1) % waypointCount;

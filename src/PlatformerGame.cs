@@ -818,7 +818,8 @@ namespace FendaLin
 					}
 				}
                 // Gem targets that end a level as a win: 75 in normal, 100 in turbo. Reaching
-                // either target at any time counts.
+                // either target at any time counts, except on the boss stage, which keeps no
+                // best time or difficulty record.
                 int normalGemsNeeded = 75; int turboGemsNeeded = 100;
                 if (level.TimeRemaining == TimeSpan.FromSeconds(0) && introstate == 10) {
                     level.SetMute();
@@ -836,7 +837,7 @@ namespace FendaLin
                         status = winOverlay;
                     else
                         status = loseOverlay;
-                } else if ((level.GemsCollected >= normalGemsNeeded && !level.TurboMode) || (level.GemsCollected >= turboGemsNeeded)){
+                } else if (!bossLevel && ((level.GemsCollected >= normalGemsNeeded && !level.TurboMode) || (level.GemsCollected >= turboGemsNeeded))){
                     justLostOrWon = true;
                     wonTheGame = true;
                     // The best time is the time left when the target was met, so larger is better.

@@ -103,8 +103,8 @@ namespace FendaLin
             wobbleX = (float)System.Math.Cos(1.2 * twod) * 0.05f * texture.Width;
 
             if (!falling) { }
-            else {
-                // Moves 3 units per Update call, regardless of elapsed time or pause.
+            else if (!level.IsPaused) {
+                // Moves 3 units per unpaused Update call (180 a second at the fixed 60 updates).
                 basePosition.Y += 3f;
             }
         }
