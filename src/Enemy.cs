@@ -438,7 +438,7 @@ namespace FendaLin
                     }
                 }
 
-                if (monType == 3 && orbWanderTime <= 0.0f)
+                if (monType == 3 && (orbWanderTime <= 0.0f || holdDirection))
                 {
                     if (zombieDashTime > 0.0f)
                     {

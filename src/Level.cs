@@ -1224,9 +1224,9 @@ namespace FendaLin
                     // Picking up a second nuke while holding one detonates the held one first. The
                     // player never holds more than one, and the sound is chosen by whether a nuke
                     // was already held.
+                    player.PlayPowerUpSound(!has_kaboom);
                     if (has_kaboom) UseKaboom(TimeSpan.FromSeconds(0.5));
                     pickupskaboom.RemoveAt(i--);
-                    player.PlayPowerUpSound(!has_kaboom);
                     has_kaboom = true;
                 }
             }
@@ -1895,7 +1895,7 @@ namespace FendaLin
             }
             // Gem positions come from tile centers, so dividing by the tile size maps back to the
             // gem's grid cell.
-            gemExists[(int)(gem.Position.X / 64), (int)(gem.Position.Y / 48)] = false;
+            gemExists[(int)(gem.Position.X / Tile.Width), (int)(gem.Position.Y / Tile.Height)] = false;
             player.PlayGemSound();
         }
         private void OnPowerCollected(Upgrade_Power upgrade_power, bool convertedNuke)

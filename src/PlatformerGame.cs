@@ -352,13 +352,13 @@ namespace FendaLin
                 }
                 Stream file2 = container.OpenFile(filename, FileMode.Open);
                 XmlSerializer xml = new XmlSerializer(typeof(SaveGameData));
-                SaveGameData data = (SaveGameData)xml.Deserialize(file2);
+                SaveGameData data;
+                try { data = (SaveGameData)xml.Deserialize(file2); } finally { file2.Close(); container.Dispose(); }
                 // Replaces the static arrays with the deserialized ones, so array lengths now come
                 // from the file.
                 savedScores = data.score;  savedNames = data.playerName;  savedDiffs = data.difficulty;
                 savedBestTimes = data.bestTimes;  savedBestDiffs = data.bestDiffs;  oldGamesPlayed = data.gamesPlayed;
                 bestBossLvlNormal = data.bestBossLevelNormal;  bestBossLvlTurbo = data.bestBossLevelTurbo;
-                file2.Close();  container.Dispose();
             } catch (StorageDeviceNotConnectedException){
             }
         }
@@ -1346,7 +1346,7 @@ namespace FendaLin
 
         private void RunMainMenu(GameTime gameTime) {
             bossLevel = false;
-            initialSpot = 0; letterSpot = 0;
+            initialSpot = 0; letterSpot = 0; initials[0] = initials[1] = initials[2] = '-';
 			KeyboardState keyboardState = Keyboard.GetState(); GamePadState gamePadState = GamePad.GetState(controllingPlayer);
 			bool Continue = keyboardState.IsKeyDown(Keys.Z) || gamePadState.IsButtonDown(ContinueButton) || gamePadState.IsButtonDown(Buttons.RightShoulder);
 			bool Back = keyboardState.IsKeyDown(Keys.B) || gamePadState.IsButtonDown(Buttons.B) || gamePadState.IsButtonDown(Buttons.LeftShoulder);
