@@ -68,7 +68,7 @@ namespace FendaLin
         {
             get
             {
-                    return new Circle(Position, 42.666668f);
+                    return new Circle(Position, Tile.Width * 2.0f / 3.0f);
             }
         }
 

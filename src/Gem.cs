@@ -45,7 +45,7 @@ namespace FendaLin
         public Circle BoundingCircle
         {
             // Collision radius is fixed and does not follow the texture size.
-            get { return new Circle(Position, 21.333334f); }
+            get { return new Circle(Position, Tile.Width / 3.0f); }
         }
 
         /// <summary>

@@ -413,9 +413,7 @@ namespace FendaLin
             }
 
 
-            // 47 is the tile height in pixels used throughout this class, alongside a 64 pixel
-            // width.
-            levelBottom = lines.Count * 47;
+            levelBottom = lines.Count * Tile.Height;
             this.verticalLevel = false;
             this.vertHorzLevel = true;
             // Maps 1 and 3 use horizontal-only scrolling.
@@ -629,7 +627,7 @@ namespace FendaLin
                 throw new NotSupportedException("A level may only have one starting point.");
             // The start tile doubles as the second boss anchor, using the tile's bottom edge in
             // pixels.
-            bossBase2 = new Vector2(64 * x, 47 * (y + 1));
+            bossBase2 = new Vector2(Tile.Width * x, Tile.Height * (y + 1));
             playerStart = GetBounds(x, y).GetBottomCenter();
             player = new Player(this, playerStart, controllingPlayer, jumpbutton, random);
             // Initialize MeleeObject
@@ -665,7 +663,7 @@ namespace FendaLin
         {
             // The '*' tile's bottom edge is the boss's first anchor. Both anchors must be set
             // before the boss spawns on the first unpaused frame.
-            bossBase1 = new Vector2(64 * x, 47 * (y + 1));
+            bossBase1 = new Vector2(Tile.Width * x, Tile.Height * (y + 1));
             return LoadVarietyTile(x, y, "TILE_BG", 2, TileCollision.Passable);
         }
 
@@ -679,7 +677,7 @@ namespace FendaLin
         {
             // Power spawners get a type from the column, x % 7, so their variety is fixed by map
             // layout.
-            powerspawns.Add(new PowerSpawn(this, new Vector2(64 * x, 47 * y), x % 7));
+            powerspawns.Add(new PowerSpawn(this, new Vector2(Tile.Width * x, Tile.Height * y), x % 7));
             return LoadVarietyTile(x, y, "TILE_BG", 2, TileCollision.Passable);
         }
 
@@ -822,7 +820,7 @@ namespace FendaLin
         private Tile LoadTeleportTile(int x, int y, int track)
         {
             int spot;
-            Vector2 bounds = new Vector2(x * 64, y * 47);
+            Vector2 bounds = new Vector2(x * Tile.Width, y * Tile.Height);
             // The first marker of a track becomes end 0 and any later ones end 1. A third marker
             // overwrites end 1. A marker exactly at the origin leaves end 0 looking empty.
             if (teleLocation[track, 0] == Vector2.Zero)
@@ -888,7 +886,7 @@ namespace FendaLin
         public Rectangle GetBounds(int x, int y)
         {
             // Tiles are 64 x 47 pixels, drawn 4 pixels below the grid line.
-            return new Rectangle(x * 64, y * 47 + 4, 64, 47);
+            return new Rectangle(x * Tile.Width, y * Tile.Height + 4, Tile.Width, Tile.Height);
         }
 
         public int Width
@@ -2252,8 +2250,8 @@ namespace FendaLin
             float recentre_y = 0;
             // Camera limits are the level size minus the viewport, and the camera is clamped to 0
             // for levels smaller than the screen.
-            float maxCameraPositionX = (64 * Width) - viewport.Width;
-            float maxCameraPositionY = (47 * Height) - viewport.Height;
+            float maxCameraPositionX = (Tile.Width * Width) - viewport.Width;
+            float maxCameraPositionY = (Tile.Height * Height) - viewport.Height;
 
 
             if (!verticalLevel && !vertHorzLevel)

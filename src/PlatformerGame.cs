@@ -252,9 +252,8 @@ namespace FendaLin
 			graphics.PreferredBackBufferWidth = BackBufferWidth;
 			graphics.PreferredBackBufferHeight = BackBufferHeight;
             Content.RootDirectory = "Content";
-            // 166666 ticks is 16.6666 ms per frame, about 60 updates per second, matching
-            // TargetFrameRate.
-            TargetElapsedTime = TimeSpan.FromTicks(166666);
+            // 60 updates a second: 166666 ticks, 16.6666 ms per frame.
+            TargetElapsedTime = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / TargetFrameRate);
             for (int i = 0; i < 80; i++){ savedScores[i] = 0;  savedNames[i] = "---"; savedDiffs[i] = 0; }
             for (int i = 0; i < 16; i++){ savedBestTimes[i] = 0; savedBestDiffs[i] = 0; }
             oldGamesPlayed = 0;  bestBossLvlNormal = 0;  bestBossLvlTurbo = 0;
@@ -692,7 +691,7 @@ namespace FendaLin
             if (level.TimeRemaining <= TimeSpan.FromSeconds(0) || (bossLevel && level.Difficulty > 6))
                 return;
 			Color overLay = new Color(0, 0, 0) * .35f;
-            spriteBatch.Draw(solidTexture, new Rectangle(0, 0, 1280, 100 + zoom), overLay);
+            spriteBatch.Draw(solidTexture, new Rectangle(0, 0, BackBufferWidth, 100 + zoom), overLay);
             spriteBatch.DrawString(hudFont, level.Score.ToString(), new Vector2(100, 20) + baseHudPosition, Color.White);
 
             // The blue bar shrinks with the remaining shield time at 30 px per unit. During

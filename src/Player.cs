@@ -739,13 +739,13 @@ using Microsoft.Xna.Framework.Input;
             // Tiles are 64 wide and 47 high. Right and Bottom are exclusive, hence Ceiling - 1:
             // bounds spanning 130..160 cover only tile column 2, and a Right of exactly 128 stays
             // in column 1.
-            int leftTile = (int)Math.Floor((float)bounds.Left / 64f);
-            int rightTile = (int)Math.Ceiling(((float)bounds.Right / 64f)) - 1;
-            int topTile = (int)Math.Floor((float)bounds.Top / 47f);
-            int bottomTile = (int)Math.Ceiling(((float)bounds.Bottom / 47f)) - 1;
+            int leftTile = (int)Math.Floor((float)bounds.Left / Tile.Width);
+            int rightTile = (int)Math.Ceiling((float)bounds.Right / Tile.Width) - 1;
+            int topTile = (int)Math.Floor((float)bounds.Top / Tile.Height);
+            int bottomTile = (int)Math.Ceiling((float)bounds.Bottom / Tile.Height) - 1;
             // Whole-pixel X offset inside a 64-wide tile; e.g. X = 200 gives 8. After the loop
             // this value, not a collision count, is what CollisionCount reports.
-            int positionInTile = (int)(Math.Floor(position.X)) % 64;
+            int positionInTile = (int)Math.Floor(position.X) % Tile.Width;
             int slopePixelY = (int) ((positionInTile + 64 - 18) % 64);
 
             // Remember whether the player has just landed.

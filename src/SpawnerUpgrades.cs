@@ -48,7 +48,7 @@ namespace FendaLin
 
         public Circle BoundingCircle
         {
-            get { return new Circle(Position, 21.333334f); }
+            get { return new Circle(Position, Tile.Width / 3.0f); }
         }
 
         public SpawnerUpgrades(Level level, Vector2 position, int type)

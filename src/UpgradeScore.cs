@@ -54,7 +54,7 @@ namespace FendaLin
             get
             {
                 // Fixed 21.3-unit radius regardless of texture size.
-                return new Circle(Position, 21.333334f);
+                return new Circle(Position, Tile.Width / 3.0f);
             }
         }
 

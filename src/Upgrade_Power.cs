@@ -53,7 +53,7 @@ namespace FendaLin
         {
             get
             {
-                    return new Circle(Position, 21.333334f);
+                    return new Circle(Position, Tile.Width / 3.0f);
             }
         }
 
