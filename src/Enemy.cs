@@ -312,7 +312,6 @@ namespace FendaLin
             int rightTile = (int)Math.Ceiling((float)bounds.Right / Tile.Width) - 1;
             int topTile = (int)Math.Floor((float)bounds.Top / Tile.Height);
             int bottomTile = (int)Math.Ceiling((float)bounds.Bottom / Tile.Height) - 1;
-            int h = (int)Math.Ceiling((float)bounds.Bottom / Tile.Height);
 
             bool reached = false;
 
@@ -374,8 +373,8 @@ namespace FendaLin
                 wanderRoll = random.Next(8);
             }
 
-            int tileX = (int)Math.Floor(position.X / (float)Tile.Width);
-            int tileY = (int)Math.Floor(position.Y / (float)Tile.Height);
+            int tileX = (int)Math.Floor(position.X / Tile.Width);
+            int tileY = (int)Math.Floor(position.Y / Tile.Height);
 
             TileCollision collision = TileCollision.Passable;
             // Outside the level, or on row or column 0, the flyer's own tile counts as passable.
@@ -416,8 +415,6 @@ namespace FendaLin
                     velocity.Y = -80f - 5.0f * Level.Difficulty;
                 else
                     velocity.Y = 80f + 5.0f * Level.Difficulty;
-
-                velocity = new Vector2(velocity.X, velocity.Y);
 
                 if (level.TurboMode) velocity *= 1.2f;
 
@@ -525,7 +522,6 @@ namespace FendaLin
             }
 
             makeFireball = false;
-            Vector2 velocity = fireballVelocity;
 
             shotTime = Math.Max(0f, shotTime - elapsed);
 

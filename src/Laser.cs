@@ -54,15 +54,11 @@ namespace FendaLin
         {
             float elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
 
-            Vector2 start = position;
-
             // The vertical speed is recomputed each frame, at 20 units/s per unit of tilt.
             velocity.Y = 20.0f * shotTilt;
             Position += velocity * elapsed;
             // Rounding to whole pixels keeps the sprite from shimmering between frames.
             Position = new Vector2((float)System.Math.Round(Position.X), (float)System.Math.Round(Position.Y));
-
-            Circle boundingCircle = BoundingCircle;
         }
 
         public void Draw(GameTime gameTime, SpriteBatch spriteBatch)

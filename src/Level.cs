@@ -988,10 +988,6 @@ namespace FendaLin
             }
             KeyboardState keyboardState = Keyboard.GetState();
             GamePadState gamePadState = GamePad.GetState(controllingPlayer);
-            bool shieldKeyDown = gamePadState.IsButtonDown(Buttons.DPadRight);
-            bool jumpKeyDown = gamePadState.IsButtonDown(Buttons.DPadLeft);
-            bool fireKeyDown = gamePadState.IsButtonDown(Buttons.DPadDown);
-            bool fireKeyDown2 = gamePadState.IsButtonDown(Buttons.DPadUp);
             bool nukeKeyDown = gamePadState.IsButtonDown(Buttons.Start);
             holdingup = keyboardState.IsKeyDown(Keys.Up) || gamePadState.IsButtonDown(Buttons.DPadUp) || gamePadState.ThumbSticks.Left.Y > .3f || gamePadState.ThumbSticks.Right.Y > .3f;
             holdingdown = keyboardState.IsKeyDown(Keys.Down) || gamePadState.IsButtonDown(Buttons.DPadDown) || gamePadState.ThumbSticks.Left.Y < -.3f || gamePadState.ThumbSticks.Right.Y < -.3f;
@@ -1002,10 +998,6 @@ namespace FendaLin
             // before this so unpausing still works.
             if (isPaused)
             {
-                fireKeyDown2 = false;
-                fireKeyDown = false;
-                shieldKeyDown = false;
-                jumpKeyDown = false;
                 holdingup = false;
                 holdingdown = false;
             }
@@ -1030,8 +1022,7 @@ namespace FendaLin
             {
                 this.Player.Update(gameTime);
                 this.Player.SetAnimationLevel(0);
-                float time = (float)gameTime.ElapsedGameTime.TotalSeconds;
-                introTextTime -= time;
+                introTextTime -= deltaTime;
                 isPaused = true;
                 if (introTextTime <= 0) isPaused = false;
                 if (introTextTime > 0 && this.wasAnyButtonPressed && !wasAnyButtonPressed)
@@ -1083,14 +1074,13 @@ namespace FendaLin
                 }
 
                 //Melee and lasers
-                float deltatime = (float)gameTime.ElapsedGameTime.TotalSeconds;
                 // Holding the nuke input accumulates time. After 1.5 s the held nuke is converted
                 // into maximum power instead of detonating. Releasing earlier detonates it through
                 // the else branch below.
                 if (!isPaused && (keyboardState.IsKeyDown(Keys.Z) || gamePadState.IsButtonDown(nukebutton) || gamePadState.IsButtonDown(nukebutton2)) && has_kaboom)
                 {
                     pressingNuke = true;
-                    nukeToPowerTime += deltatime;
+                    nukeToPowerTime += deltaTime;
                     if (nukeToPowerTime >= nukeToPowerThreshold)
                     {
                         pressingNuke = false;
@@ -1297,9 +1287,8 @@ namespace FendaLin
             // overlaps them. A block is visible only in the frame an object passes over it.
             foreach (var railblock in railblocks)
             {
-                var curblock = railblock;
-                curblock.Update(gameTime);
-                curblock.MakeInvisible();
+                railblock.Update(gameTime);
+                railblock.MakeInvisible();
             }
 
             for (int i = 0; i < railobjects.Count; ++i)
@@ -1319,13 +1308,12 @@ namespace FendaLin
 
             foreach (var railblock in railblocks)
             {
-                var curblock = railblock;
-                if (Vector2.Distance(curblock.Position, player.Position) < 1200)
+                if (Vector2.Distance(railblock.Position, player.Position) < 1200)
                 {
                     // A rail block more than half visible becomes a solid cell. Blocks beyond 1200
                     // units keep their last setting.
-                    if (curblock.Alpha > 0.5f) barrierLevelAt[curblock.GridX, curblock.GridY] = 99;
-                    else barrierLevelAt[curblock.GridX, curblock.GridY] = 0;
+                    if (railblock.Alpha > 0.5f) barrierLevelAt[railblock.GridX, railblock.GridY] = 99;
+                    else barrierLevelAt[railblock.GridX, railblock.GridY] = 0;
                 }
             }
         }
@@ -1593,7 +1581,7 @@ namespace FendaLin
             }
             // Turbo spawns 30% more enemies in the quick burst after a zone change. For example,
             // 15 * 1.3 = 19.5 floors to 19.
-            if (turboMode) newzone_count = (int)Math.Floor((double)(newzone_count * 1.3f));
+            if (turboMode) newzone_count = (int)Math.Floor(newzone_count * 1.3f);
 
             // Each promotion scatters 5 new gems on random spots from the current zone's pool.
             // Spots can repeat, so gems may stack on one tile.
@@ -1651,7 +1639,6 @@ namespace FendaLin
             {
                 for (int i = 0; i < windobjects.Count; ++i)
                 {
-                    WindObject w = windobjects[i];
                     windobjects.RemoveAt(i--);
                 }
             }
@@ -1871,7 +1858,7 @@ namespace FendaLin
                 // Gem time bonus in seconds: never below 3, shrinking as the clock fills and
                 // growing with map area. With 45 s left, 1.75 * 0.75 - 0.75 = 0.56 floors to 0. A
                 // 200 x 17 map (mapSize 3400) adds floor(1.7) = 1, giving 6 - 0 + 1 = 7 s.
-                int gainTime = Math.Max(3, 6 - ((int)Math.Floor(1.75 * timeRemaining.TotalMinutes - .75f)) + (int)Math.Floor((double)(mapSize / 2000f)));
+                int gainTime = Math.Max(3, 6 - ((int)Math.Floor(1.75 * timeRemaining.TotalMinutes - .75f)) + (int)Math.Floor(mapSize / 2000f));
                 // These are cumulative: under 10 s remaining both steps apply, adding 3 s in
                 // total.
                 if (timeRemaining.TotalSeconds < 20) gainTime += 1;
@@ -1885,7 +1872,7 @@ namespace FendaLin
             {
                 // Turbo variant of the gem bonus: one second less at every point and a floor of 2
                 // instead of 3. With 45 s left on a 3400-tile map this is 5 - 0 + 1 = 6 s.
-                int gainTime = Math.Max(2, 5 - ((int)Math.Floor(1.75 * timeRemaining.TotalMinutes - .75f)) + (int)Math.Floor((double)(mapSize / 2000f)));
+                int gainTime = Math.Max(2, 5 - ((int)Math.Floor(1.75 * timeRemaining.TotalMinutes - .75f)) + (int)Math.Floor(mapSize / 2000f));
                 if (timeRemaining.TotalSeconds < 20) gainTime += 1;
                 if (timeRemaining.TotalSeconds < 10) gainTime += 2;
                 if (timeRemaining > TimeSpan.FromSeconds(0)) timeRemaining += TimeSpan.FromSeconds(gainTime);
@@ -2125,10 +2112,7 @@ namespace FendaLin
                     }
                 }
             }
-            if (BoomTime > TimeSpan.FromSeconds(0)) { Rectangle sBounds;
-                if (vertHorzLevel) sBounds = new Rectangle((int)cameraPosition, (int)cameraPositionY, 1280, 800);
-                else if (verticalLevel) sBounds = new Rectangle(0, (int)cameraPosition, 1280, 800);
-                else sBounds = new Rectangle((int)cameraPosition, 0, 1280, 800);
+            if (BoomTime > TimeSpan.FromSeconds(0)) {
                 // The flash fades with the blast's remaining milliseconds, full at 500 ms or more.
                 float alpha = MathHelper.Clamp(boomTime.Milliseconds / 500f,   0f, 1f);
                 Color colourshift = new Color(1f, 1f, 1f) * alpha;
@@ -2313,13 +2297,13 @@ namespace FendaLin
             {
                 left = (int)Math.Floor(cameraPosition / Tile.Width);
                 right = left + (spriteBatch.GraphicsDevice.Viewport.Width / Tile.Width);
-                right = (int)Math.Min(right, Width - 1);
+                right = Math.Min(right, Width - 1);
                 // Boss levels draw 4 extra columns each side so moving parts near the edges stay
                 // filled.
                 if (bossLevel)
                 {
-                    left = (int)Math.Max(left - 4, 0);
-                    right = (int)Math.Min(right + 4, Width - 1);
+                    left = Math.Max(left - 4, 0);
+                    right = Math.Min(right + 4, Width - 1);
                 }
                 // Calculate the visible range of tiles.
 
@@ -2348,7 +2332,7 @@ namespace FendaLin
             {
                 top = (int)Math.Floor(cameraPosition / Tile.Height);
                 bottom = top + (spriteBatch.GraphicsDevice.Viewport.Height / Tile.Height);
-                bottom = (int)Math.Min(bottom, Height - 1);
+                bottom = Math.Min(bottom, Height - 1);
 
                 // Loop over every visible tile.
                 for (int y = top; y <= bottom; ++y)

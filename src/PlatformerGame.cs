@@ -394,7 +394,7 @@ namespace FendaLin
             for (int i = 1; i <= 24; i++) hughSolnemexScript[i - 1] = Content.Load<Texture2D>("Bonus/hb" + i.ToString("00"));
             for (int i = 1; i <= 6; i++) about8Bit[i-1] = Content.Load<Texture2D>("Bonus/8b" + i.ToString("00"));
 
-            for (int i = 1; i <= 11; i++) { string dL = i.ToString("00"); blurbPanel[i - 1] = Content.Load<Texture2D>("Overlays/BlurbPanel/Panel" + dL); }
+            for (int i = 1; i <= 11; i++) { blurbPanel[i - 1] = Content.Load<Texture2D>("Overlays/BlurbPanel/Panel" + i.ToString("00")); }
             solidTexture = Content.Load<Texture2D>("Overlays/solid");
             vaporLogo = Content.Load<Texture2D>("Overlays/logo8bitweapon");
             cosmicLogo = Content.Load<Texture2D>("Overlays/cosmiclogo");
@@ -403,7 +403,7 @@ namespace FendaLin
             docLogoHiRes = Content.Load<Texture2D>("Overlays/MENU_mainHiRes");
             docLogoSmall = Content.Load<Texture2D>("Overlays/Doc Logo Small");
             pauseScreen = Content.Load<Texture2D>("Overlays/MENU_main");
-			for (int i = 1; i <= 3; i++) { introStory[i-1] = Content.Load<Texture2D>("Overlays/Story/Intro/" + i + ""); }
+			for (int i = 1; i <= 3; i++) { introStory[i-1] = Content.Load<Texture2D>("Overlays/Story/Intro/" + i); }
             chaosArrowTexture = Content.Load<Texture2D>("Sprites/indicator");
             arrowLeftTexture = Content.Load<Texture2D>("Sprites/arrow_left_yellow");
             arrowRightTexture = Content.Load<Texture2D>("Sprites/arrow_right_yellow");
@@ -797,8 +797,7 @@ namespace FendaLin
 					diffAlpha = (float)diffTime.TotalSeconds / 2.0f;
 				} else
 					diffAlpha = 0;
-				Color fadeColorR = new Color(1.0f, 0.0f, 0.0f) * (float)diffAlpha;
-				Color fadeColorW = new Color(1.0f, 1.0f, 1.0f) * (float)diffAlpha;
+				Color fadeColorW = new Color(1.0f, 1.0f, 1.0f) * diffAlpha;
 				// diffPopup has 19 images indexed by Difficulty-1, so difficulty must be between 1
 				// and 19 whenever this branch draws.
 				if (level.Difficulty >= 1 && (level.Difficulty < 7 || (level.Difficulty < 15 && !bossLevel) || (level.Difficulty < 20 && !bossLevel && turboMode))) {
@@ -1007,7 +1006,7 @@ namespace FendaLin
                 }
 			} else if (status == bossLevelMenu) {
 				spriteBatch.Draw(status, new Vector2(0, 0), Color.White);
-			} else if (status == creditsOverlay) { Vector2 backpackOrigin = new Vector2(0, 50);
+			} else if (status == creditsOverlay) {
                     spriteBatch.Draw(creditsOverlay, new Vector2(3, 0), Color.White);
 			}
             if (introstate == 7){
@@ -1246,8 +1245,7 @@ namespace FendaLin
             if (vaporAlphaValue <= 0 && introstate == 3 && !runningStory) { introstate = 4; optionDelay = TimeSpan.FromSeconds(0.25); }
 
             if (vaporAlphaValue <= 0 && introstate >= 3 && introstate < 4 && runningStory) {
-                float timeD = (float)gameTime.ElapsedGameTime.TotalSeconds;
-                storyTimer += timeD;
+                storyTimer += (float)gameTime.ElapsedGameTime.TotalSeconds;
                 // Each story slide shows for 4 s. Between 12 and 16 s the third slide stays, and
                 // at 16 s or on a skip the menu opens.
                 if (storyTimer < 4){ introstate = 3.01f; storySlide = 1; }

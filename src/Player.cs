@@ -746,7 +746,7 @@ using Microsoft.Xna.Framework.Input;
             // Whole-pixel X offset inside a 64-wide tile; e.g. X = 200 gives 8. After the loop
             // this value, not a collision count, is what CollisionCount reports.
             int positionInTile = (int)Math.Floor(position.X) % Tile.Width;
-            int slopePixelY = (int) ((positionInTile + 64 - 18) % 64);
+            int slopePixelY = (positionInTile + 64 - 18) % 64;
 
             // Remember whether the player has just landed.
             Boolean justLanded = false;
@@ -846,23 +846,23 @@ using Microsoft.Xna.Framework.Input;
                                     Vector2 testPos = position;  
                                     if (slopeRight)
                                     {
-                                        slopePixelY = (int)((positionInTile + 64 - 50) % 64);
+                                        slopePixelY = (positionInTile + 64 - 50) % 64;
                                         // Right slope: lift by the overlap minus 0.75 of the
                                         // height still left at this column. E.g. X offset 10 gives
                                         // slopePixelY 24, so a depth of 40 lifts 40 - 0.75 * 40 =
                                         // 10 pixels. Negative results clamp to 0.
-                                        oldSlopeCorrect = (float)Math.Max(0, absDepthY - 0.75f * (64 - slopePixelY));
+                                        oldSlopeCorrect = Math.Max(0, absDepthY - 0.75f * (64 - slopePixelY));
                                         Position = new Vector2(Position.X, Position.Y - oldSlopeCorrect);
                                         slopeAdjusted = true;
                                     }
                                     else if (slopeLeft)
                                     {
-                                        slopePixelY = (int)((positionInTile + 64 - 18) % 64);
+                                        slopePixelY = (positionInTile + 64 - 18) % 64;
                                         if (slopeCollide) slopePixelY = 0;
                                         // Left slope uses the same rule with (offset + 46) % 64.
                                         // With a straight wall earlier in this row it becomes 0,
                                         // so the player is lifted by the full overlap.
-                                        oldSlopeCorrect = (float)Math.Max(0, absDepthY - 0.75f * (slopePixelY)); 
+                                        oldSlopeCorrect = Math.Max(0, absDepthY - 0.75f * slopePixelY);
                                         Position = new Vector2(Position.X, Position.Y - oldSlopeCorrect);
                                         slopeAdjusted = true;
                                     }

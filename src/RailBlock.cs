@@ -59,7 +59,7 @@ namespace FendaLin
         {
             this.level = level;
             this.position = position;
-            this.gridX = gridX; ;
+            this.gridX = gridX;
             this.gridY = gridY;
 
             LoadContent();

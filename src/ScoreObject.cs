@@ -95,7 +95,7 @@ namespace FendaLin
             else if (value < 10000) switchText = value.ToString("0000");
             else if (value < 100000) switchText = value.ToString("00000");
             else switchText = value.ToString("000000");
-            if (boss) switchText = value.ToString("Damage!");
+            if (boss) switchText = "Damage!";
             spriteBatch.DrawString(hudFont, switchText, basePosition, Color.Yellow);
             // " seconds" is drawn 30 px to the right of the number's start.
             if (seconds) spriteBatch.DrawString(hudFont, " seconds", basePosition + new Vector2(30, 0), Color.Yellow);

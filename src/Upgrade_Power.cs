@@ -102,8 +102,7 @@ namespace FendaLin
             wobbleY = (float)System.Math.Cos(0.5 * seed) * 0.2f * texture.Width;
             wobbleX = (float)System.Math.Cos(1.2 * twod) * 0.05f * texture.Width;
 
-            if (!falling) { }
-            else if (!level.IsPaused) {
+            if (falling && !level.IsPaused) {
                 // Moves 3 units per unpaused Update call (180 a second at the fixed 60 updates).
                 basePosition.Y += 3f;
             }
