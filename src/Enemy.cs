@@ -748,24 +748,24 @@ namespace FendaLin
 
             // The push is 22.5 - d²/4000 per call. It is 22.5 right next to the player and 0 at
             // 300 units. For example, at d = 200 it is 12.5.
-            float mod = distance * distance;
+            float distanceSquared = distance * distance;
 
             if (distance < 300f && !HandleCollisions())
             {
                 justHit = true;
 
                 if (level.Player.Position.X > Position.X)
-                    position.X -= (22.5f - mod / 4000);
+                    position.X -= (22.5f - distanceSquared / 4000);
                 else
-                    position.X += (22.5f - mod / 4000);
+                    position.X += (22.5f - distanceSquared / 4000);
 
                 // Only non-walkers (monType 2 and up) are also pushed vertically.
                 if (monType >= 2)
                 {
                     if (level.Player.Position.Y > Position.Y)
-                        position.Y -= (22.5f - mod / 4000);
+                        position.Y -= (22.5f - distanceSquared / 4000);
                     else
-                        position.Y += (22.5f - mod / 4000);
+                        position.Y += (22.5f - distanceSquared / 4000);
                 }
 
                 HandleCollisions();

@@ -9,8 +9,8 @@ namespace FendaLin
     /// </summary>
     class Laser
     {
-        Texture2D hit1texture;
-        Texture2D hit2texture;
+        Texture2D shot1Texture;
+        Texture2D shot2Texture;
         public readonly Color Color;
         Vector2 velocity;
 
@@ -46,8 +46,8 @@ namespace FendaLin
 
         public void LoadContent()
         {
-            hit1texture = Level.Content.Load<Texture2D>("Sprites/shot1");
-            hit2texture = Level.Content.Load<Texture2D>("Sprites/shot2");
+            shot1Texture = Level.Content.Load<Texture2D>("Sprites/shot1");
+            shot2Texture = Level.Content.Load<Texture2D>("Sprites/shot2");
         }
 
         public void Update(GameTime gameTime)
@@ -67,8 +67,8 @@ namespace FendaLin
 
             // Power levels 1-2 draw shot1 and 3 or more draw shot2. At power 0 or below, nothing
             // is drawn.
-            if(Level.PowerLevel > 0 && Level.PowerLevel <= 2)        spriteBatch.Draw(hit1texture, Position, null, Color, 0.0f, origin, 1.0f, SpriteEffects.None, 0.0f);
-            if (Level.PowerLevel > 2) spriteBatch.Draw(hit2texture, Position, null, Color, 0.0f, origin, 1.0f, SpriteEffects.None, 0.0f);
+            if(Level.PowerLevel > 0 && Level.PowerLevel <= 2)        spriteBatch.Draw(shot1Texture, Position, null, Color, 0.0f, origin, 1.0f, SpriteEffects.None, 0.0f);
+            if (Level.PowerLevel > 2) spriteBatch.Draw(shot2Texture, Position, null, Color, 0.0f, origin, 1.0f, SpriteEffects.None, 0.0f);
         }
     }
 }

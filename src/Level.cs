@@ -988,11 +988,11 @@ namespace FendaLin
             }
             KeyboardState keyboardState = Keyboard.GetState();
             GamePadState gamePadState = GamePad.GetState(controllingPlayer);
-            bool nukeKeyDown = gamePadState.IsButtonDown(Buttons.Start);
+            bool pauseKeyDown = gamePadState.IsButtonDown(Buttons.Start);
             holdingup = keyboardState.IsKeyDown(Keys.Up) || gamePadState.IsButtonDown(Buttons.DPadUp) || gamePadState.ThumbSticks.Left.Y > .3f || gamePadState.ThumbSticks.Right.Y > .3f;
             holdingdown = keyboardState.IsKeyDown(Keys.Down) || gamePadState.IsButtonDown(Buttons.DPadDown) || gamePadState.ThumbSticks.Left.Y < -.3f || gamePadState.ThumbSticks.Right.Y < -.3f;
 
-            bool wasAnyButtonPressed = gamePadState.IsButtonDown(Buttons.A) || gamePadState.IsButtonDown(Buttons.B) || gamePadState.IsButtonDown(Buttons.X) || gamePadState.IsButtonDown(Buttons.Y) || nukeKeyDown;
+            bool wasAnyButtonPressed = gamePadState.IsButtonDown(Buttons.A) || gamePadState.IsButtonDown(Buttons.B) || gamePadState.IsButtonDown(Buttons.X) || gamePadState.IsButtonDown(Buttons.Y) || pauseKeyDown;
             
             // While paused, movement and action inputs are cleared. The Start state above is read
             // before this so unpausing still works.
@@ -1005,7 +1005,7 @@ namespace FendaLin
             // pause state.
             if (!wasUnPausePressed)
             {
-                if (nukeKeyDown)
+                if (pauseKeyDown)
                 {
                     if (isPaused)
                         isPaused = false;
@@ -1013,7 +1013,7 @@ namespace FendaLin
                         isPaused = true;
                 }
             }
-            wasUnPausePressed = nukeKeyDown;
+            wasUnPausePressed = pauseKeyDown;
 
             // During the intro text the game stays paused but the player is still animated. Any
             // face button or Start press skips it on release, by comparing against last frame's
@@ -1933,23 +1933,23 @@ namespace FendaLin
         }
         public void UpdateTimers(GameTime gameTime)
         {
-            float vDeltaSingle = (float)gameTime.ElapsedGameTime.TotalSeconds;
+            float deltaTime = (float)gameTime.ElapsedGameTime.TotalSeconds;
             if (!turboMode)
             {
                 // The clock runs slightly faster with difficulty: 0.995 + d / 200 seconds per
                 // second, for example 1.045 at difficulty 10. Turbo starts at 1.01.
-                timeRemaining -= TimeSpan.FromSeconds(vDeltaSingle * (.995 + difficulty / 200f));
-                timeRemaining -= TimeSpan.FromSeconds(vDeltaSingle * .1 * hitsFromBoss);
+                timeRemaining -= TimeSpan.FromSeconds(deltaTime * (.995 + difficulty / 200f));
+                timeRemaining -= TimeSpan.FromSeconds(deltaTime * .1 * hitsFromBoss);
             }
             else
             {
-                timeRemaining -= TimeSpan.FromSeconds(vDeltaSingle * (1.01 + difficulty / 200f));
-                timeRemaining -= TimeSpan.FromSeconds(vDeltaSingle * .15 * hitsFromBoss);
+                timeRemaining -= TimeSpan.FromSeconds(deltaTime * (1.01 + difficulty / 200f));
+                timeRemaining -= TimeSpan.FromSeconds(deltaTime * .15 * hitsFromBoss);
             }
 
             // A stunned player also loses an extra 2.5 s of clock per second.
             if (timeStunned > TimeSpan.FromSeconds(0))
-                timeRemaining -= TimeSpan.FromSeconds(vDeltaSingle * 2.5f);
+                timeRemaining -= TimeSpan.FromSeconds(deltaTime * 2.5f);
             sinceLastShot += gameTime.ElapsedGameTime;
 
             if (timeInvincible <= TimeSpan.FromSeconds(0))
@@ -1999,7 +1999,7 @@ namespace FendaLin
                 timeInvincible = animatePowerTime + TimeSpan.FromSeconds(.5);
             }
             if (bossLevel && difficulty == 5)
-                waverTime += vDeltaSingle;
+                waverTime += deltaTime;
         }
         #endregion
         #region Support Functions

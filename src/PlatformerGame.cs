@@ -51,7 +51,7 @@ namespace FendaLin
         private SignedInGamer gamer = null;
         private IAsyncResult result = null;
         private bool justSignedIn = true;
-        private String problem_string = "Start Normal game";
+        private String startNormalText = "Start Normal game";
         private int setupState = 0;
         private bool noSaveMode = false;
         private TimeSpan firstTimeDelay = TimeSpan.FromSeconds(0.3);
@@ -951,9 +951,9 @@ namespace FendaLin
                     spriteBatch.DrawString(hudFont, "Coming Soon", baseTextVector + new Vector2(0, 180), textColor);
                     spriteBatch.DrawString(hudFont, "Return to Main Menu", baseTextVector + new Vector2(0, 225), textColor);
                 } else if (controllingPlayerSet & doneWithBoss) {
-                       if (noSaveMode) problem_string = "Start Normal Game (Save Disabled)";
-                       else problem_string = "Start Normal Game";
-                       spriteBatch.DrawString(hudFont, problem_string, baseTextVector, textColor);
+                       if (noSaveMode) startNormalText = "Start Normal Game (Save Disabled)";
+                       else startNormalText = "Start Normal Game";
+                       spriteBatch.DrawString(hudFont, startNormalText, baseTextVector, textColor);
                        spriteBatch.DrawString(hudFont, "Start Turbo Game", baseTextVector + new Vector2(0, 45), textColor);
                        spriteBatch.DrawString(hudFont, "Instructions", baseTextVector + new Vector2(0, 90), textColor);
                        spriteBatch.DrawString(hudFont, "Options", baseTextVector + new Vector2(0, 135), textColor);
@@ -1034,9 +1034,10 @@ namespace FendaLin
                     spriteBatch.DrawString(hudFont, newRank, new Vector2(255, 590 + 30 * (i%5)), textColor);
                     spriteBatch.DrawString(hudFont, newScore, new Vector2(370, 590 + 30 * (i%5)), textColor);
                     spriteBatch.DrawString(hudFont, newDiff, new Vector2(520, 590 + 30 * (i%5)), textColor);
-                } bool fakeBool = false;
+                } bool bestTimeShown = false;
                 // The best time appears only once the level has been completed in this mode.
-                // fakeBool then suppresses the "levels needed" line that would share its position.
+                // bestTimeShown then suppresses the "levels needed" line that would share its
+                // position.
                 if (((savedDiffs[newMax] > 20 || (savedDiffs[newMax] > 15 && !turboMode)))) {
                     int newMax2 = levelToLoad - 1; if (turboMode) newMax2 += 8;
                     // Stored times are milliseconds. For example, 95250 shows as 1:35.250.
@@ -1044,7 +1045,7 @@ namespace FendaLin
                     int tSeconds = (savedBestTimes[newMax2] / 1000) % 60;
                     int tMilliSeconds = savedBestTimes[newMax2] % 1000;
                     string TimeString = "Best Time: " + tMinutes.ToString("0") + ":" + tSeconds.ToString("00") + "." + tMilliSeconds.ToString("000");
-                    spriteBatch.DrawString(hudFont, TimeString, new Vector2(840, 560), Color.White);  fakeBool = true;
+                    spriteBatch.DrawString(hudFont, TimeString, new Vector2(840, 560), Color.White);  bestTimeShown = true;
                 }
 
                 int tempIndex1 = levelToLoad - 1;
@@ -1054,7 +1055,7 @@ namespace FendaLin
                 else { totalDiffs = totalDiffs_Normal; diffNeeded = diffNeededNormal; }
                 // For example, a normal total of 14 and a threshold of 20 shows "6 more levels
                 // needed."
-                if (diffNeeded[tempIndex1] > totalDiffs && !fakeBool){
+                if (diffNeeded[tempIndex1] > totalDiffs && !bestTimeShown){
                     int diffMore = diffNeeded[tempIndex1] - totalDiffs;
                     string moreString = diffMore + " more levels needed.";
                     spriteBatch.DrawString(hudFont, moreString, new Vector2(840, 560), Color.White); 
@@ -1199,11 +1200,11 @@ namespace FendaLin
 		private void SetController(PlayerIndex defaultController) {
             int index = 0;
 			for (PlayerIndex player = PlayerIndex.One; player <= PlayerIndex.Four; ++player) {
-                bool useTempFix = false;
+                bool startCounts = false;
                 // Start claims control only on non-guitar pads. Guitars must use the face or
                 // shoulder buttons.
-                if (GamePad.GetCapabilities(player).GamePadType != GamePadType.Guitar && GamePad.GetCapabilities(player).GamePadType != GamePadType.AlternateGuitar){ useTempFix = true; }
-                if ((useTempFix && GamePad.GetState(player).Buttons.Start == ButtonState.Pressed) || GamePad.GetState(player).Buttons.A == ButtonState.Pressed || GamePad.GetState(player).Buttons.B == ButtonState.Pressed
+                if (GamePad.GetCapabilities(player).GamePadType != GamePadType.Guitar && GamePad.GetCapabilities(player).GamePadType != GamePadType.AlternateGuitar){ startCounts = true; }
+                if ((startCounts && GamePad.GetState(player).Buttons.Start == ButtonState.Pressed) || GamePad.GetState(player).Buttons.A == ButtonState.Pressed || GamePad.GetState(player).Buttons.B == ButtonState.Pressed
                 || GamePad.GetState(player).Buttons.X == ButtonState.Pressed || GamePad.GetState(player).Buttons.Y == ButtonState.Pressed || GamePad.GetState(player).Buttons.LeftShoulder == ButtonState.Pressed
                 || GamePad.GetState(player).Buttons.LeftStick == ButtonState.Pressed || GamePad.GetState(player).Buttons.RightShoulder == ButtonState.Pressed || GamePad.GetState(player).Buttons.RightStick == ButtonState.Pressed
 				|| Keyboard.GetState(player).IsKeyDown(Keys.Space)) {
@@ -1231,8 +1232,8 @@ namespace FendaLin
                             break;
                     }
             }
-            KeyboardState ampState = Keyboard.GetState(); GamePadState ampPad = GamePad.GetState(controllingPlayer);
-            bool quickSkip = ampState.IsKeyDown(Keys.Space) || ampPad.IsButtonDown(ContinueButton);
+            KeyboardState keyboardState = Keyboard.GetState(); GamePadState gamePadState = GamePad.GetState(controllingPlayer);
+            bool quickSkip = keyboardState.IsKeyDown(Keys.Space) || gamePadState.IsButtonDown(ContinueButton);
 					
             // Fade sequence: first logo fades in to 250, then out to 20. The second logo fades in
             // to 250, and the menu song starts there, then it fades out to 0.

@@ -521,14 +521,14 @@ using Microsoft.Xna.Framework.Input;
                 gamePadState.ThumbSticks.Right.Y < -thumbSensitive) && gamePadState.IsButtonDown(jumpbutton);
             isGoingDownKey = keyboardState.IsKeyDown(Keys.Down) && keyboardState.IsKeyDown(Keys.Space);
 
-            Boolean wasSK = shieldKeyDown;
+            Boolean wasShieldKeyDown = shieldKeyDown;
             if (gamePadState.IsButtonDown(shieldbutton) || gamePadState.IsButtonDown(shieldbutton2) ||
                 keyboardState.IsKeyDown(Keys.C)) shieldKeyDown = true;
             else shieldKeyDown = false;
 
             // Only the press edge (down now, up last step) toggles the shield. Holding the key
             // does nothing more.
-            UpdateShields((shieldKeyDown & !wasSK), elapsed);
+            UpdateShields((shieldKeyDown & !wasShieldKeyDown), elapsed);
         }
         public void UpdateShields(Boolean turnedOnOff,float elapsed)
         {

@@ -11,7 +11,7 @@ namespace FendaLin
 {
     class RailBlock
     {
-        Texture2D texturegreen;
+        Texture2D texture;
         Vector2 origin;
         public int GridX
         {
@@ -67,8 +67,8 @@ namespace FendaLin
 
         public void LoadContent()
         {
-            texturegreen = Level.Content.Load<Texture2D>("Tiles/railblock_red");
-            origin = new Vector2(texturegreen.Width / 2.0f, texturegreen.Height / 2.0f);
+            texture = Level.Content.Load<Texture2D>("Tiles/railblock_red");
+            origin = new Vector2(texture.Width / 2.0f, texture.Height / 2.0f);
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace FendaLin
         {
             // Scaling all channels by alpha fades the sprite, as premultiplied alpha expects.
             Color barrierColor = Color.White * this.alpha;
-            spriteBatch.Draw(texturegreen, Position, null, barrierColor, 0.0f, origin, 1.0f, SpriteEffects.None, 0.0f);
+            spriteBatch.Draw(texture, Position, null, barrierColor, 0.0f, origin, 1.0f, SpriteEffects.None, 0.0f);
         }
     }
 }

@@ -110,12 +110,12 @@ namespace FendaLin
 
             // wobshift offsets the phase so several pickups built with different values bob out of
             // step.
-            double shift = wobbleTime * 12 + 74.130f * wobshift;
-            double tipShift = wobbleTime * 12 + 45.920f * wobshift;
+            double wobbleTime2 = wobbleTime * 12 + 74.130f * wobshift;
+            double wobbleTime3 = wobbleTime * 12 + 45.920f * wobshift;
 
             // Vertical bob is 20% of the texture width each way, horizontal sway only 5%.
-            wobbleY = ((float)Math.Cos(0.5 * tipShift)) * 0.2f * texture.Width;
-            wobbleX = ((float)Math.Cos(1.2 * shift)) * 0.05f * texture.Width;
+            wobbleY = ((float)Math.Cos(0.5 * wobbleTime3)) * 0.2f * texture.Width;
+            wobbleX = ((float)Math.Cos(1.2 * wobbleTime2)) * 0.05f * texture.Width;
         }
 
         /// <summary>

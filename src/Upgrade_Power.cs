@@ -95,12 +95,12 @@ namespace FendaLin
 
             // wobshift offsets the phase so pickups don't bob in step. X and Y use different
             // offsets and rates.
-            double twod = (((wobbleTime * 12f) + (74.13f * wobshift)));
-            double seed = (((wobbleTime * 12f) + (45.92f * wobshift)));
+            double wobbleTime2 = wobbleTime * 12f + 74.13f * wobshift;
+            double wobbleTime3 = wobbleTime * 12f + 45.92f * wobshift;
             // Amplitudes scale with texture width: a 64-pixel texture swings ±12.8 vertically and
             // ±3.2 horizontally. The texture must be loaded before the first Update.
-            wobbleY = (float)System.Math.Cos(0.5 * seed) * 0.2f * texture.Width;
-            wobbleX = (float)System.Math.Cos(1.2 * twod) * 0.05f * texture.Width;
+            wobbleY = (float)System.Math.Cos(0.5 * wobbleTime3) * 0.2f * texture.Width;
+            wobbleX = (float)System.Math.Cos(1.2 * wobbleTime2) * 0.05f * texture.Width;
 
             if (falling && !level.IsPaused) {
                 // Moves 3 units per unpaused Update call (180 a second at the fixed 60 updates).

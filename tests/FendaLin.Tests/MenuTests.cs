@@ -23,7 +23,7 @@ namespace FendaLin.Tests
                 Assert.False(run.Get<bool>("controllingPlayerSet") && run.Get<int>("setupState") >= 100);
                 foreach (var f in run.ToMainMenu()) yield return f;
                 Assert.True(run.IntroState == 4 && run.Get<int>("setupState") == 100 && run.Get<bool>("noSaveMode"));
-                Assert.Equal("Start Normal Game (Save Disabled)", run.Get<string>("problem_string"));
+                Assert.Equal("Start Normal Game (Save Disabled)", run.Get<string>("startNormalText"));
             }
         }
 
