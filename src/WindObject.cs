@@ -39,8 +39,8 @@ namespace FendaLin
         private Texture2D textureSmall;
         private Texture2D textureLarge;
         /// <summary>
-        /// A new Random per gust is seeded from the clock, so gusts built in the same instant can
-        /// share a height.
+        /// Each gust has its own unseeded Random, so gusts built in the same instant still pick
+        /// their heights apart.
         /// </summary>
         private Random rand = new Random();
 
